@@ -3,8 +3,6 @@ using UnityEngine.SceneManagement;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Utility = DoubleDash.Utility;
-using Helper = DoubleDash.Helper;
 using TouchScreenKeyboard = UnityEngine.TouchScreenKeyboard;
 
 

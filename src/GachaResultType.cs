@@ -1,0 +1,7 @@
+public enum GachaResultType
+{
+	None,
+	Unlock,
+	Upgrade,
+	LevelMax
+}

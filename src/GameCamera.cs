@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>The main camera's handle: Mover is the CameraMove on the same object.</summary>
+public class GameCamera : MonoBehaviour
+{
+	public static GameCamera Instance { get; private set; }
+
+	public CameraMove Mover
+	{
+		get { return GetComponent<CameraMove>(); }
+	}
+
+	void Awake()
+	{
+		Instance = this;
+	}
+}

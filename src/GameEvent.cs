@@ -1,0 +1,5 @@
+public enum GameEvent
+{
+	GE_RESTART,
+	GE_ENTERROOM,
+}

@@ -1,0 +1,4 @@
+public class GameEventParam
+{
+	public int _nParam;
+}

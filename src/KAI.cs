@@ -1,0 +1,4 @@
+/// <summary>Only a type that GameController holds (GetKai).</summary>
+public class KAI
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MissionStartScreen : MonoBehaviour
+{
+	public void Refresh()
+	{
+		GetComponentInChildren<UIMissionInfoPanel>().RefreshView();
+	}
+}

@@ -1,0 +1,5 @@
+public class PlayerEventParam
+{
+	public RoDPlayerEvent pe;
+	public int paramN;
+}

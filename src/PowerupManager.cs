@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The power-ups of Resources/powerups.txt (type | name | description | price), bought with coins;
+/// the numbers owned are saved.
+/// </summary>
+public class PowerupManager
+{
+	public class Powerup
+	{
+		public string _Name;
+		public string _Desc;
+		public int _Price;
+		public int _NumOwned;
+	}
+
+	private const string KEY = "PowerupManager.Owned";
+	private Dictionary<int, Powerup> m_powerups = new Dictionary<int, Powerup>();
+
+	public PowerupManager()
+	{
+		foreach (string[] f in ProductData.ReadRows("powerups"))
+		{
+			int type = int.Parse(f[0]);
+			m_powerups[type] = new Powerup { _Name = f[1], _Desc = f[2], _Price = int.Parse(f[3]),
+				_NumOwned = PlayerPrefs.GetInt(KEY + type, 0) };
+		}
+	}
+
+	public Powerup GetItemInfo(int type)
+	{
+		Powerup p;
+		m_powerups.TryGetValue(type, out p);
+		return p;
+	}
+
+	/// <summary>
+	/// Buys one for its price when the coins suffice; otherwise nothing changes.
+	/// </summary>
+	public void PurchaseItem(int type)
+	{
+		Powerup p = GetItemInfo(type);
+		if (p == null || Helper.GetCoin() < p._Price)
+		{
+			return;
+		}
+		Helper.AddCoin(-p._Price);
+		++p._NumOwned;
+		PlayerPrefs.SetInt(KEY + type, p._NumOwned);
+		PlayerPrefs.Save();
+	}
+}

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The store's products from Resources/products.txt (id | name key | picture | contents | price),
+/// contents written like "Coins:500".
+/// </summary>
+public static class ProductData
+{
+	public class Product
+	{
+		public string productId;
+		public string formattedPrice;
+	}
+
+	private static List<string[]> s_rows;
+
+	private static List<string[]> Rows
+	{
+		get { return s_rows ?? (s_rows = ReadRows("products")); }
+	}
+
+	/// <summary>
+	/// Rows of Resources/name.txt: fields split at '|' and trimmed, '#' comment lines skipped. The
+	/// mission, item and power-up managers read their files with it too.
+	/// </summary>
+	public static List<string[]> ReadRows(string name)
+	{
+		List<string[]> rows = new List<string[]>();
+		foreach (string line in Resources.Load<TextAsset>(name).text.Split('\n'))
+		{
+			string l = line.Trim();
+			if (l.Length == 0 || l.StartsWith("#"))
+			{
+				continue;
+			}
+			string[] f = l.Split('|');
+			for (int i = 0; i < f.Length; ++i)
+			{
+				f[i] = f[i].Trim();
+			}
+			rows.Add(f);
+		}
+		return rows;
+	}
+
+	public static List<Product> GetCoinProducts()
+	{
+		List<Product> list = new List<Product>();
+		foreach (string[] r in Rows)
+		{
+			if (FindContents(r[0]).ContainsKey("Coins"))
+			{
+				list.Add(new Product { productId = r[0], formattedPrice = r[4] });
+			}
+		}
+		return list;
+	}
+
+	public static Dictionary<string, int> FindContents(string productId)
+	{
+		Dictionary<string, int> contents = new Dictionary<string, int>();
+		foreach (string c in Find(productId)[3].Split(','))
+		{
+			string[] kv = c.Split(':');
+			contents[kv[0].Trim()] = int.Parse(kv[1]);
+		}
+		return contents;
+	}
+
+	public static string FindProductName(string productId)
+	{
+		return Find(productId)[1];
+	}
+
+	public static string FindPictureRef(string productId)
+	{
+		return Find(productId)[2];
+	}
+
+	private static string[] Find(string productId)
+	{
+		return Rows.Find(r => r[0] == productId);
+	}
+}

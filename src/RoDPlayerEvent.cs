@@ -1,0 +1,7 @@
+public enum RoDPlayerEvent
+{
+	PE_SCORE,
+	PE_SPEEDUPGAME,
+	PE_REVIVEGAME,
+	PE_GACHACHA,
+}

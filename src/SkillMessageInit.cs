@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SkillMessageInit : MonoBehaviour
+{
+	[SerializeField] private Text m_text;
+
+	/// <summary>Shows the skill name of that character.</summary>
+	public void Init(int characterID)
+	{
+		CharacterManager.CharacterInfo info = Singleton<CharacterManager>.Instance().GetCharacterInfo(characterID);
+		if (m_text != null)
+		{
+			m_text.text = info != null ? info._skillName : string.Empty;
+		}
+	}
+}

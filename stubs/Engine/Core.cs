@@ -1,0 +1,276 @@
+// Stand-in for the rest of the Unity engine API the scripts call: time, screen, logging, saved
+// prefs, resources, scenes, camera, audio, animation, particles, renderers, colliders, 2D bodies,
+// yield instructions and the inspector attributes. Plain C#; nothing is drawn or heard.
+using System;
+using System.Collections.Generic;
+using StandIn;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+
+	public static class Time
+	{
+		static float s_timeScale = 1f;
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float time { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
+		public static int frameCount { get; private set; }
+		public static float timeScale { get { return s_timeScale; } set { s_timeScale = Math.Max(0f, value); } }
+
+		internal static void Advance(float seconds)
+		{
+			frameCount++;
+			unscaledDeltaTime = seconds;
+			deltaTime = seconds * s_timeScale;
+			time += deltaTime;
+			unscaledTime += seconds;
+		}
+	}
+
+	public static class Application
+	{
+		public static int targetFrameRate = -1;
+	}
+
+	public struct Resolution
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+	}
+
+	public static class Screen
+	{
+		public static int width = 1920, height = 1080;
+		public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080 }; } }
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
+	}
+
+	public static class Debug
+	{
+		static void Write(string kind, object message)
+		{
+			string line = kind + message;
+			Player.Log.Add(line);
+			if (Player.EchoLog || kind != "") Console.Error.WriteLine(line);
+		}
+
+		public static void Log(object message) { Write("", message); }
+		public static void Log(object message, Object context) { Write("", message); }
+		public static void LogWarning(object message) { Write("", "Warning: " + message); }
+		public static void LogError(object message) { Write("Error: ", message); }
+		public static void LogError(object message, Object context) { Write("Error: ", message + " (" + (context ? context.name : "null") + ")"); }
+		public static void LogException(Exception e) { Write("Exception: ", e); }
+	}
+
+	public static class PlayerPrefs
+	{
+		static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+		public static int GetInt(string key, int defaultValue = 0) { object v; return s_values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
+		public static float GetFloat(string key, float defaultValue = 0f) { object v; return s_values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
+		public static string GetString(string key, string defaultValue = "") { object v; return s_values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
+		public static void SetInt(string key, int value) { s_values[key] = value; }
+		public static void SetFloat(string key, float value) { s_values[key] = value; }
+		public static void SetString(string key, string value) { s_values[key] = value; }
+		public static bool HasKey(string key) { return s_values.ContainsKey(key); }
+		public static void DeleteKey(string key) { s_values.Remove(key); }
+		public static void DeleteAll() { s_values.Clear(); }
+		/// <summary>Prefs live in memory for the life of the process.</summary>
+		public static void Save() { }
+	}
+
+	public static class Resources
+	{
+		public static Object Load(string path) { return Prefabs.Load(path, typeof(Object)); }
+		public static Object Load(string path, Type systemTypeInstance) { return Prefabs.Load(path, systemTypeInstance); }
+		public static T Load<T>(string path) where T : Object { return Prefabs.Load(path, typeof(T)) as T; }
+		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(path); }
+	}
+
+	public class TextAsset : Object
+	{
+		public TextAsset() { }
+		public TextAsset(string text) { this.text = text; }
+		public string text { get; private set; }
+	}
+
+	public class Sprite : Object { }
+	public class Texture2D : Object { }
+	public class Material : Object { }
+
+	public class AudioClip : Object
+	{
+		public float length { get { return 1f; } }
+	}
+
+	public class YieldInstruction { }
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float m_seconds;
+		public WaitForSeconds(float seconds) { m_seconds = seconds; }
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal System.Collections.IEnumerator routine;
+		internal object waitFor;
+		internal float resumeAt;
+		internal int frame;
+		internal bool done;
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		internal int m_frame = Time.frameCount;
+		/// <summary>Done from the frame after the request.</summary>
+		public bool isDone { get { return Time.frameCount > m_frame; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+	}
+
+	public class ResourceRequest : AsyncOperation
+	{
+		readonly string m_path;
+		internal ResourceRequest(string path) { m_path = path; }
+		public Object asset { get { return isDone ? Resources.Load(m_path) : null; } }
+	}
+
+	public class TouchScreenKeyboard { }
+
+	public sealed class Camera : Behaviour
+	{
+		[SerializeField] float m_OrthographicSize = 5f;
+		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
+		public bool orthographic = true;
+
+		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
+		public static Camera main
+		{
+			get
+			{
+				foreach (GameObject go in Player.SceneObjects())
+					if (go.tag == "MainCamera" && go.activeInHierarchy && go.GetComponent<Camera>() is Camera c && c.enabled) return c;
+				return null;
+			}
+		}
+	}
+
+	public sealed class AudioListener : Behaviour
+	{
+		public static bool pause;
+		public static float volume = 1f;
+	}
+
+	public sealed class AudioSource : Behaviour
+	{
+		[SerializeField] AudioClip m_Clip;
+		[SerializeField] bool m_Loop;
+		[SerializeField] float m_Pitch = 1f, m_Volume = 1f;
+		bool m_playing, m_paused;
+		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
+		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
+		public float volume { get { return m_Volume; } set { m_Volume = value; } }
+		public int priority = 128;
+		public bool ignoreListenerVolume;
+		public bool mute;
+		public Audio.AudioMixerGroup outputAudioMixerGroup;
+		/// <summary>Playing from Play() until Stop() or Pause(), when a clip is set.</summary>
+		public bool isPlaying { get { return m_playing && !m_paused && m_Clip != null; } }
+		public void Play() { m_playing = true; m_paused = false; }
+		public void Stop() { m_playing = false; m_paused = false; }
+		public void Pause() { m_paused = true; }
+		public void UnPause() { m_paused = false; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string m_name;
+		public bool IsName(string name) { return m_name == name; }
+	}
+
+	/// <summary>Remembers the state that Play or SetTrigger last asked for.</summary>
+	public class Animator : Behaviour
+	{
+		string m_state = "";
+		public float speed = 1f;
+		public string CurrentState { get { return m_state; } }
+		public void Play(string stateName) { m_state = stateName; }
+		public void Play(string stateName, int layer, float normalizedTime = 0f) { m_state = stateName; }
+		public void Play(int stateNameHash) { m_state = "#" + stateNameHash; }
+		public void Play(int stateNameHash, int layer, float normalizedTime = 0f) { m_state = "#" + stateNameHash; }
+		public void SetTrigger(string name) { m_state = name; }
+		public void Rebind() { m_state = ""; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_name = m_state }; }
+	}
+
+	public sealed class ParticleSystem : Component
+	{
+		[SerializeField] float m_Duration = 1f;
+		public float duration { get { return m_Duration; } set { m_Duration = value; } }
+		public bool isPlaying { get; private set; }
+		public void Play(bool withChildren = true) { isPlaying = true; }
+		public void Stop(bool withChildren = true) { isPlaying = false; }
+	}
+
+	public class Renderer : Behaviour
+	{
+		[SerializeField] string m_SortingLayerName = "Default";
+		[SerializeField] int m_SortingOrder;
+		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
+		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public sealed class SpriteRenderer : Renderer
+	{
+		[SerializeField] Sprite m_Sprite;
+		[SerializeField] Color m_Color = Color.white;
+		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+		public Color color { get { return m_Color; } set { m_Color = value; } }
+	}
+
+	public class Collider : Behaviour { }
+	public class BoxCollider : Collider { }
+	public class Collider2D : Behaviour { }
+	public class BoxCollider2D : Collider2D { }
+	public class CircleCollider2D : Collider2D { }
+
+	public enum ForceMode2D { Force, Impulse }
+	public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
+
+	/// <summary>Its velocity moves the object each frame (scaled time); no gravity, no collisions.</summary>
+	public sealed class Rigidbody2D : Component
+	{
+		[SerializeField] float m_Mass = 1f;
+		public Vector2 velocity;
+		public bool isKinematic;
+		public RigidbodyInterpolation2D interpolation;
+		public float mass { get { return m_Mass; } set { m_Mass = value; } }
+
+		/// <summary>A force acts for one 0.02 s physics step; an impulse at once.</summary>
+		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+		{
+			velocity += force / m_Mass * (mode == ForceMode2D.Force ? 0.02f : 1f);
+		}
+	}
+}
+
+namespace UnityEngine.Audio
+{
+	public class AudioMixerGroup : Object { }
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public static class SceneManager
+	{
+		/// <summary>Loads at the end of the frame: every scene object is destroyed and the scene is built again.</summary>
+		public static void LoadScene(string sceneName) { Player.LoadScene(sceneName); }
+	}
+}

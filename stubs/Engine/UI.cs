@@ -1,0 +1,97 @@
+// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): the
+// components keep their values (text, colour, sprite, interactable, slider value); a button's
+// onClick calls its listeners when invoked. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class Canvas : Behaviour
+	{
+		[SerializeField] int m_SortingOrder;
+		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+		public Camera worldCamera;
+		public static void ForceUpdateCanvases() { }
+	}
+}
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+
+	public class UnityEvent
+	{
+		readonly List<UnityAction> m_listeners = new List<UnityAction>();
+		public void AddListener(UnityAction call) { m_listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
+		public void RemoveAllListeners() { m_listeners.Clear(); }
+		public void Invoke() { foreach (UnityAction a in m_listeners.ToArray()) a(); }
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public class UIBehaviour : MonoBehaviour
+	{
+		public virtual bool IsActive() { return isActiveAndEnabled; }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	using UnityEngine.EventSystems;
+
+	public class Graphic : UIBehaviour
+	{
+		[SerializeField] Color m_Color = Color.white;
+		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+	}
+
+	public class Text : Graphic
+	{
+		[SerializeField] string m_Text = "";
+		[SerializeField] int m_FontSize = 14;
+		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
+	}
+
+	public class Image : Graphic
+	{
+		[SerializeField] Sprite m_Sprite;
+		[SerializeField] Sprite m_OverrideSprite;
+		[SerializeField] float m_FillAmount = 1f;
+		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+		public Sprite overrideSprite { get { return m_OverrideSprite ?? m_Sprite; } set { m_OverrideSprite = value; } }
+		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+	}
+
+	public class Selectable : UIBehaviour
+	{
+		[SerializeField] bool m_Interactable = true;
+		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+	}
+
+	public class Button : Selectable
+	{
+		public class ButtonClickedEvent : Events.UnityEvent { }
+
+		ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+	}
+
+	/// <summary>Value is kept between minValue and maxValue, as Unity's slider does.</summary>
+	public class Slider : Selectable
+	{
+		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
+		public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
+		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
+		public virtual float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); } }
+	}
+
+	public class ScrollRect : UIBehaviour
+	{
+		public RectTransform content;
+	}
+
+	public class Outline : Behaviour { }
+}
