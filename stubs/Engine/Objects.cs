@@ -88,6 +88,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			if (type == typeof(Transform)) return transform;
 			if (type == typeof(RectTransform))
 			{
 				if (!(transform is RectTransform)) transform.ReplaceWith(new RectTransform());
@@ -202,7 +203,7 @@ namespace UnityEngine
 			if (ReferenceEquals(p, m_parent)) return;
 			Vector3 pos = position, scale = lossyScale;
 			bool was = gameObject.activeInHierarchy;
-			if (!ReferenceEquals(m_parent, null)) m_parent.m_children.Remove(this);
+			if (!ReferenceEquals(m_parent, null)) Player.RemoveRef(m_parent.m_children, this);
 			m_parent = p;
 			if (!ReferenceEquals(p, null)) p.m_children.Add(this);
 			position = pos;
@@ -220,7 +221,7 @@ namespace UnityEngine
 			t.m_LocalPosition = m_LocalPosition;
 			t.m_LocalScale = m_LocalScale;
 			t.m_LocalEuler = m_LocalEuler;
-			if (!ReferenceEquals(m_parent, null)) m_parent.m_children[m_parent.m_children.IndexOf(this)] = t;
+			if (!ReferenceEquals(m_parent, null)) m_parent.m_children[m_parent.m_children.FindIndex(x => ReferenceEquals(x, this))] = t;
 			foreach (Transform c in m_children) { c.m_parent = t; t.m_children.Add(c); }
 			m_gameObject.m_components[0] = t;
 		}

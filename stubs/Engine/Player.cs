@@ -36,6 +36,13 @@ namespace StandIn
 
 		internal static void Register(GameObject go) { if (!go.m_isAsset) s_objects.Add(go); }
 
+		/// <summary>Removes by reference: Unity's Equals takes two destroyed objects for equal.</summary>
+		internal static void RemoveRef<T>(List<T> list, T item) where T : class
+		{
+			int i = list.FindIndex(x => ReferenceEquals(x, item));
+			if (i >= 0) list.RemoveAt(i);
+		}
+
 		internal static void LoadScene(string sceneName)
 		{
 			if (s_inFrame) { s_pendingScene = sceneName; return; }
@@ -184,7 +191,7 @@ namespace StandIn
 			if (ReferenceEquals(obj, null) || obj.m_destroyed) return;
 			if (obj is GameObject g && g.m_isAsset) return;
 			if (delay > 0f) s_delayed.Add(new Delayed { obj = obj, due = Time.time + delay });
-			else if (!s_destroyQueue.Contains(obj)) s_destroyQueue.Add(obj);
+			else if (s_destroyQueue.FindIndex(x => ReferenceEquals(x, obj)) < 0) s_destroyQueue.Add(obj);
 		}
 
 		static void DestroyNow(Object o)
@@ -195,9 +202,9 @@ namespace StandIn
 				foreach (Transform child in go.transform.m_children.ToArray()) DestroyNow(child.gameObject);
 				foreach (Component c in go.m_components.ToArray()) DestroyComponent(c, active);
 				Transform p = go.transform.m_parent;
-				if (!ReferenceEquals(p, null)) p.m_children.Remove(go.transform);
+				if (!ReferenceEquals(p, null)) RemoveRef(p.m_children, go.transform);
 				go.m_destroyed = true;
-				s_objects.Remove(go);
+				RemoveRef(s_objects, go);
 			}
 			else if (o is Component c && !(c is Transform)) DestroyComponent(c, c.gameObject.activeInHierarchy);
 			else o.m_destroyed = true;
@@ -212,7 +219,7 @@ namespace StandIn
 				if (b is MonoBehaviour mb) { CancelInvoke(mb, null); StopCoroutines(mb); }
 			}
 			c.m_destroyed = true;
-			if (!(c is Transform)) c.gameObject.m_components.Remove(c);
+			if (!(c is Transform)) RemoveRef(c.gameObject.m_components, c);
 		}
 
 		// ---- Invoke ----
