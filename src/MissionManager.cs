@@ -23,6 +23,7 @@ public class MissionManager : MonoBehaviour
 	private int m_next;
 	private long m_cooldownEnd;	// UtcNow ticks when the cool-down ends; 0 = none
 	private long m_lastRemain = -1;
+	private Action<long> m_lastListeners;
 
 	public static bool IsEnabled
 	{
@@ -85,9 +86,11 @@ public class MissionManager : MonoBehaviour
 		{
 			NextMissions();
 		}
-		else if (remain != m_lastRemain)
+		else if (remain != m_lastRemain || onCooldown != m_lastListeners)
 		{
+			// A screen that subscribes mid-second gets the time at once, not up to a second later.
 			m_lastRemain = remain;
+			m_lastListeners = onCooldown;
 			if (onCooldown != null)
 			{
 				onCooldown(remain);

@@ -1,0 +1,151 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MissionTests : GameTest
+{
+	/// <summary>A saved game past the tutorial with these missions ("id:count:claimed,...").</summary>
+	static void SavedMissions(string missions, long cooldownSeconds = 0)
+	{
+		FinishTutorial();
+		PlayerPrefs.SetString("MissionManager.Missions", missions);
+		PlayerPrefs.SetInt("MissionManager.Next", 3);
+		if (cooldownSeconds > 0)
+			PlayerPrefs.SetString("MissionManager.CooldownEnd", (DateTime.UtcNow.Ticks + cooldownSeconds * TimeSpan.TicksPerSecond).ToString());
+	}
+
+	static bool Shows(Component root, string path)
+	{
+		Transform t = root.transform.Find(path);
+		return t != null && t.gameObject.activeInHierarchy;
+	}
+
+	static string TextAt(Component root, string path)
+	{
+		return root.transform.Find(path).GetComponent<Text>().text;
+	}
+
+	static MissionManager Missions { get { return MissionManager.Instance; } }
+
+	/// <summary>Enters rooms in a run until the first mission's count reaches n (the run goes on).</summary>
+	static void RunUntilCount(int n)
+	{
+		Assert.True(RunUntil(() => MissionManager.GetCounter(0).Count >= n, 3000), "rooms entered: " + MissionManager.GetCounter(0).Count + Errors());
+	}
+
+	static void DieWithScore0()
+	{
+		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
+	}
+
+	[Fact]
+	public void StartScreenShowsEachMissionWithItsDotOrCheckMark()
+	{
+		SavedMissions("1:3:1,2:0:0,3:4:0");
+		Boot();
+		UIMissionInfoPanel panel = Find<UIMissionInfoPanel>();
+		Assert.NotNull(panel);
+		Assert.Equal("Enter 3 rooms", TextAt(panel, "MissionInfo/m_infoBars0/m_text"));
+		Assert.Equal("Get 1 room from the room gacha", TextAt(panel, "MissionInfo/m_infoBars1/m_text"));
+		Assert.True(Shows(panel, "MissionInfo/m_infoBars0/m_checkMark"));
+		Assert.False(Shows(panel, "MissionInfo/m_infoBars0/m_dot"));
+		Assert.True(Shows(panel, "MissionInfo/m_infoBars1/m_dot"));
+		Assert.False(Shows(panel, "MissionInfo/m_infoBars1/m_checkMark"));
+		Assert.False(Shows(panel, "MissionsAllComplete"));
+	}
+
+	[Fact]
+	public void AfterAllCompleteTheStartScreenShowsTheCooldownAndTheAdButtonClearsIt()
+	{
+		SavedMissions("1:3:1,2:1:1,3:10:1", 600);
+		Boot();
+		UIMissionInfoPanel panel = Find<UIMissionInfoPanel>();
+		Assert.True(Shows(panel, "MissionsAllComplete"));
+		Assert.False(Shows(panel, "MissionInfo"));
+		Assert.False(Shows(panel, "MissionInfo/m_infoBars0/m_checkMark"));
+		Frames(2);
+		Assert.Matches("^9:5[0-9]$", TextAt(panel, "MissionsAllComplete/BtnMissionCooldown/Time"));
+		Assert.False(panel.transform.Find("MissionsAllComplete/BtnMissionCooldown").GetComponent<Button>().interactable);
+		panel.OnBtnCDClick();	// no ad: the cool-down stays
+		Frames(2);
+		Assert.True(Missions.IsAllComplete);
+
+		Singleton<ADManager>.Instance().TestLoadVideoAd();
+		panel.RefreshView();
+		Assert.True(panel.transform.Find("MissionsAllComplete/BtnMissionCooldown").GetComponent<Button>().interactable);
+		panel.OnBtnCDClick();
+		Assert.False(Missions.IsAllComplete);
+		Assert.False(Shows(panel, "MissionsAllComplete"));
+		Assert.Equal("Enter 20 rooms", TextAt(panel, "MissionInfo/m_infoBars0/m_text"));
+		Assert.True(Shows(panel, "MissionInfo/m_infoBars0/m_dot"));
+	}
+
+	[Fact]
+	public void RoomsEnteredInARunCountAndACompletedMissionShowsItsTip()
+	{
+		FinishTutorial();
+		Boot();
+		StartRun();
+		RunUntilCount(3);
+		Assert.True(MissionManager.GetCounter(0).IsComplete);
+		MissionCompleteTopBar bar = Find<MissionCompleteTopBar>();
+		Assert.NotNull(bar);
+		Assert.Equal("Enter 3 rooms", TextAt(bar, "MissionTipText"));
+		Assert.True(MissionManager.IsRewardEnabled);
+	}
+
+	[Fact]
+	public void TwoMissionsCompletedAtOnceShowTheirTipsOneAtATimeForOneAndAHalfSecondsEach()
+	{
+		SavedMissions("1:2:0,2:0:0,3:9:0");
+		Boot();
+		StartRun();
+		RunUntilCount(3);
+		float start = Time.time;
+		MissionCompleteTopBar bar = Find<MissionCompleteTopBar>();
+		Assert.Equal("Enter 3 rooms", TextAt(bar, "MissionTipText"));
+		Assert.True(RunUntil(() => TextAt(bar, "MissionTipText") == "Enter 10 rooms", 300));
+		Assert.InRange(Time.time - start, 1.45f, 1.6f);
+	}
+
+	[Fact]
+	public void PauseShowsTheMissionsWithProgressAndResumeContinuesTheRun()
+	{
+		SavedMissions("1:2:0,2:0:0,3:0:0");
+		Boot();
+		StartRun();
+		RunUntilCount(3);
+		Find<UIInfo>().ClickBtnPauseInGameplay();
+		UIPauseScreen pause = Find<UIPauseScreen>();
+		Assert.Equal(GameController.eGameState.PAUSE, Game.GetCurrentGameState());
+		Assert.True(Shows(pause, "PauseMissionInfo"));
+		Assert.True(Shows(pause, "PauseMissionInfo/m_barList0/m_checkMark"));
+		Assert.False(Shows(pause, "PauseMissionInfo/m_barList1/m_checkMark"));
+		Assert.Contains("(0/1)", TextAt(pause, "PauseMissionInfo/m_barList1/m_text"));
+		Assert.Contains("(1/10)", TextAt(pause, "PauseMissionInfo/m_barList2/m_text"));
+		float x = Game.GetCharacter().transform.position.x;
+		Frames(30);
+		Assert.Equal(x, Game.GetCharacter().transform.position.x);
+		pause.ClickBtnResume();
+		Frames(30);
+		Assert.Null(Find<UIPauseScreen>());
+		Assert.Equal(GameController.eGameState.PLAYING, Game.GetCurrentGameState());
+		Assert.True(Game.GetCharacter().transform.position.x > x);
+	}
+
+	[Fact]
+	public void PauseWithMissionsOffShowsThePlainViewAndHomeReturnsToTheMainRoom()
+	{
+		Boot();
+		StartRun();
+		Frames(60);
+		Find<UIInfo>().ClickBtnPauseInGameplay();
+		UIPauseScreen pause = Find<UIPauseScreen>();
+		Assert.False(Shows(pause, "PauseMissionInfo"));
+		Assert.False(Shows(pause, "PauseMissionInfo/m_barList0/m_barObj"));
+		pause.AbortMission();
+		Assert.True(RunUntil(() => Find<UIMain>() != null && Game.GetCurrentGameState() == GameController.eGameState.INIT), Errors());
+		Assert.Null(Find<UIPauseScreen>());
+	}
+}
