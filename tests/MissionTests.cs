@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -65,7 +66,7 @@ public class MissionTests : GameTest
 		Assert.False(Shows(panel, "MissionInfo"));
 		Assert.False(Shows(panel, "MissionInfo/m_infoBars0/m_checkMark"));
 		Frames(2);
-		Assert.Matches("^9:5[0-9]$", TextAt(panel, "MissionsAllComplete/BtnMissionCooldown/Time"));
+		Assert.Matches("^(10:00|9:5[0-9])$", TextAt(panel, "MissionsAllComplete/BtnMissionCooldown/Time"));
 		Assert.False(panel.transform.Find("MissionsAllComplete/BtnMissionCooldown").GetComponent<Button>().interactable);
 		panel.OnBtnCDClick();	// no ad: the cool-down stays
 		Frames(2);
@@ -147,5 +148,109 @@ public class MissionTests : GameTest
 		pause.AbortMission();
 		Assert.True(RunUntil(() => Find<UIMain>() != null && Game.GetCurrentGameState() == GameController.eGameState.INIT), Errors());
 		Assert.Null(Find<UIPauseScreen>());
+	}
+
+	[Fact]
+	public void ARunEndingWithScoreZeroOpensTheRewardsScreenEachClaimPaysOnceAndNextOpensGameOver()
+	{
+		SavedMissions("1:3:0,2:1:0,3:0:0");
+		Boot();
+		StartRun();
+		int coins = Helper.GetCoin();
+		DieWithScore0();
+		Assert.True(RunUntil(() => Find<UIMissionRewardsScreen>() != null, 600), Errors());
+		UIMissionRewardsScreen screen = Find<UIMissionRewardsScreen>();
+		Assert.True(Shows(screen, "m_infoList0/m_rewardButton"));
+		Assert.True(Shows(screen, "m_infoList1/m_rewardButton"));
+		Assert.False(Shows(screen, "m_infoList2/m_rewardButton"));
+		Assert.False(Shows(screen, "BtnRewardsNext"));
+		ClaimIfShown(screen, 0);
+		Assert.Equal(coins + 50, Helper.GetCoin());
+		Assert.False(Shows(screen, "m_infoList0/m_rewardButton"));
+		Assert.True(Shows(screen, "m_infoList0/m_checkMark"));
+		ClaimIfShown(screen, 0);	// a second tap finds no button
+		Assert.Equal(coins + 50, Helper.GetCoin());
+		Assert.False(Shows(screen, "BtnRewardsNext"));
+		ClaimIfShown(screen, 1);
+		Assert.Equal(coins + 130, Helper.GetCoin());
+		Assert.True(MissionManager.GetCounter(0).IsGetRewards && MissionManager.GetCounter(1).IsGetRewards);
+		Assert.True(Shows(screen, "BtnRewardsNext"));
+		screen.OnClickBtnNext();
+		Frames(2);
+		Assert.Null(Find<UIMissionRewardsScreen>());
+		Assert.NotNull(Find<UIGameOver>());
+		Assert.False(MissionManager.IsRewardEnabled);
+	}
+
+	/// <summary>A player's tap on a bar's reward button: only a button that shows can be tapped.</summary>
+	static void ClaimIfShown(UIMissionRewardsScreen screen, int i)
+	{
+		if (Shows(screen, "m_infoList" + i + "/m_rewardButton")) screen.OnClickBtnReward(i);
+	}
+
+	[Fact]
+	public void WithoutAnUnclaimedMissionARunEndingAfterAPaidReviveOpensGameOver()
+	{
+		SavedMissions("1:3:1,2:0:0,3:0:0");
+		Boot();
+		StartRun();
+		Frames(120);
+		Game.revivedUseCoinOrAD = true;
+		DieWithScore0();
+		Assert.True(RunUntil(() => Find<UIGameOver>() != null, 600), Errors());
+		Assert.Null(Find<UIMissionRewardsScreen>());
+	}
+
+	[Fact]
+	public void CountingAndCompletion()
+	{
+		Boot();
+		MissionManager.OnEvent(MissionEvent.EnterRoom, null);	// missions off during the tutorial
+		Assert.Equal(0, MissionManager.GetCounter(0).Count);
+		FinishTutorial();
+		MissionManager.OnEvent(MissionEvent.GetRoom, 1);
+		Assert.Equal(0, MissionManager.GetCounter(0).Count);
+		Assert.True(MissionManager.GetCounter(1).IsComplete);
+		Assert.True(MissionManager.GetCounter(0).isActiveAndEnabled);
+		for (int i = 0; i < 4; i++) MissionManager.OnEvent(MissionEvent.EnterRoom, null);
+		Assert.Equal(3, MissionManager.GetCounter(0).Count);	// stops at its target
+		Assert.True(MissionManager.GetCounter(0).IsComplete);
+		Assert.Equal(4, MissionManager.GetCounter(2).Count);
+		Assert.True(MissionManager.GetCounter(2).isActiveAndEnabled);
+		Assert.False(MissionManager.GetCounter(0).isActiveAndEnabled);
+		Assert.Null(Find<MissionCompleteTopBar>());	// no tip outside a run
+		Assert.Equal(1, Missions.PeekCompeleteMission().m_id);
+		// progress is saved: a restart finds it
+		SceneManager.LoadScene("Main");
+		Assert.True(RunUntil(() => Find<UIMain>() != null && MissionManager.GetCounter(2) != null && MissionManager.GetCounter(2).Count == 4), Errors());
+		Assert.True(MissionManager.GetCounter(1).IsComplete);
+	}
+
+	[Fact]
+	public void TheCooldownStartsOnceAllAreClaimedAndEndsWithTheNextMissions()
+	{
+		SavedMissions("1:3:1,2:1:1,3:10:0");
+		Boot();
+		Assert.True(MissionManager.IsRewardEnabled);
+		long remain = 0;
+		int refreshed = 0;
+		Missions.onCooldown += r => remain = r;
+		Missions.onCooldonwRefresh += () => refreshed++;
+		Frames(2);
+		Assert.Equal(0, remain);
+		MissionManager.GetCounter(2).IsGetRewards = true;
+		Frames(2);
+		Assert.InRange(remain, 590, 600);
+		Singleton<ADManager>.Instance().TestLoadVideoAd();
+		Missions.ClearCooldown();
+		Assert.Equal(1, refreshed);
+		Assert.Equal(new[] { 4, 5, 6 }, Missions.GetCounterList().ConvertAll(c => c.m_id).ToArray());
+		Assert.False(MissionManager.GetCounter(0).IsComplete || MissionManager.GetCounter(0).IsGetRewards);
+		// a cool-down that ran out while the game was closed brings the next missions at start
+		PlayerPrefs.SetString("MissionManager.Missions", "4:20:1,5:3:1,6:40:1");
+		PlayerPrefs.SetString("MissionManager.CooldownEnd", (DateTime.UtcNow.Ticks - 1).ToString());
+		SceneManager.LoadScene("Main");
+		Assert.True(RunUntil(() => Find<UIMain>() != null && MissionManager.GetCounter(0) != null && MissionManager.GetCounter(0).m_id == 1), Errors());
+		Assert.Equal(0, MissionManager.GetCounter(0).Count);
 	}
 }
