@@ -49,16 +49,15 @@ public class UIManager : SingletonBehaviour<UIManager>
 		return m_uis.TryGetValue(path, out ui) && ui != null ? ui : null;
 	}
 
+	/// <summary>The HUD under this object; one being destroyed this frame still counts, as in Unity.</summary>
 	public UIInfo InfoUI()
 	{
-		GameObject ui = FindUI("UIInfo");
-		return ui == null ? null : ui.GetComponent<UIInfo>();
+		return GetComponentInChildren<UIInfo>();
 	}
 
 	public UIMain MainUI()
 	{
-		GameObject ui = FindUI("UIMain");
-		return ui == null ? null : ui.GetComponent<UIMain>();
+		return GetComponentInChildren<UIMain>();
 	}
 
 	/// <summary>

@@ -145,8 +145,9 @@ public class MissionTests : GameTest
 		UIPauseScreen pause = Find<UIPauseScreen>();
 		Assert.False(Shows(pause, "PauseMissionInfo"));
 		Assert.False(Shows(pause, "PauseMissionInfo/m_barList0/m_barObj"));
-		pause.AbortMission();
+		pause.ClickBtnBackInGameplay();
 		Assert.True(RunUntil(() => Find<UIMain>() != null && Game.GetCurrentGameState() == GameController.eGameState.INIT), Errors());
+		Assert.Equal("", Errors());
 		Assert.Null(Find<UIPauseScreen>());
 	}
 
