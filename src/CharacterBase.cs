@@ -45,10 +45,15 @@ public class CharacterBase : MonoBehaviour
 
 	public Vector3 DiedPosition { get; private set; }
 
+	/// <summary>Called for the run's character only: it is named after its prefab (e.g. "Rookie").</summary>
 	public void InitCharacter(int id)
 	{
 		m_id = id;
 		CharacterManager.CharacterInfo info = Singleton<CharacterManager>.Instance().GetCharacterInfo(id);
+		if (info != null)
+		{
+			name = info.m_prefabName;
+		}
 		TransformSkins skins = GetComponent<TransformSkins>();
 		if (info != null && skins != null)
 		{

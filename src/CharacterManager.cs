@@ -318,10 +318,17 @@ public class CharacterManager
 		m_randomList.Clear();
 	}
 
-	/// <summary>An unlocked character that is not resting, or null when there is none.</summary>
+	/// <summary>
+	/// An unlocked character that is not resting; when all of them rest, any unlocked one
+	/// (GameController loads it when nothing was selected; Play then offers the wake-up).
+	/// </summary>
 	public CharacterInfo GetRandomAvailableCharacter()
 	{
 		List<CharacterInfo> pool = m_list.FindAll(c => c.m_isUnlocked && !c.IsColdDown());
+		if (pool.Count == 0)
+		{
+			pool = m_list.FindAll(c => c.m_isUnlocked);
+		}
 		return pool.Count > 0 ? pool[UnityEngine.Random.Range(0, pool.Count)] : null;
 	}
 
