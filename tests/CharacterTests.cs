@@ -32,28 +32,27 @@ public class CharacterTests : GameTest
 		Characters.Unlock(106);
 		Characters.Unlock(130);
 		UIMain main = Find<UIMain>();
-		Assert.Equal(101, Runner.GetCharacterID());
+		Assert.Equal(110, Runner.GetCharacterID());
 
-		main.BtnNextChar();
-		Assert.Equal(106, Runner.GetCharacterID());
-		Assert.Equal(106, CharacterManager.LastSelectedCharIndex);
-		Assert.Equal(RoomsMultiple + "X", Hud("Multiplier"));
-
-		main.BtnNextChar(); // 107 and 120 are locked
+		main.BtnNextChar(); // 120 is locked
 		Assert.Equal(130, Runner.GetCharacterID());
 		Assert.Equal(130, CharacterManager.LastSelectedCharIndex);
 		Assert.Equal((RoomsMultiple + 1) + "X", Hud("Multiplier"));
 		Assert.Same(Runner.gameObject, FindObject("Tally"));
 
-		main.BtnPreviousChar();
+		main.BtnNextChar(); // 141 is locked; the walk wraps from 150 to 106
 		Assert.Equal(106, Runner.GetCharacterID());
+		Assert.Equal(106, CharacterManager.LastSelectedCharIndex);
 		Assert.Equal(RoomsMultiple + "X", Hud("Multiplier"));
+
+		main.BtnPreviousChar(); // wraps from 106 to 150
+		Assert.Equal(130, Runner.GetCharacterID());
 
 		var shown = new HashSet<int>();
 		for (int i = 0; i < 12; i++)
 		{
 			main.BtnRandomChar();
-			Assert.Contains(Runner.GetCharacterID(), new[] { 101, 106, 130 });
+			Assert.Contains(Runner.GetCharacterID(), new[] { 110, 106, 130 });
 			Assert.Equal(Runner.GetCharacterID(), CharacterManager.LastSelectedCharIndex);
 			shown.Add(Runner.GetCharacterID());
 		}
@@ -86,7 +85,7 @@ public class CharacterTests : GameTest
 		runner.Die(CharacterBase.eCharacterDeathCause.SPIKE);
 		Assert.True(runner.IsDead());
 		Assert.True(RunUntil(() => Game.GetCurrentGameState() == GameController.eGameState.GAMEOVER), Errors());
-		CharacterManager.CharacterInfo info = Characters.GetCharacterInfo(101);
+		CharacterManager.CharacterInfo info = Characters.GetCharacterInfo(110);
 		Assert.True(info.IsColdDown());
 		Assert.InRange(info.GetColdDownRemainingTime(), 55f, 60f);
 		Assert.True(RunUntil(() => Find<CharStage>().GetComponentsInChildren<Text>().Any(t => t.text.StartsWith("0:5")), 180));
@@ -94,7 +93,7 @@ public class CharacterTests : GameTest
 		// the next run starts with the resting starter on stage, asking to wake it
 		Game.PlayAgain();
 		Assert.True(RunUntil(() => Find<UIMain>() != null && Runner != null), "no main room after the rest" + Errors());
-		Assert.Equal(101, Runner.GetCharacterID());
+		Assert.Equal(110, Runner.GetCharacterID());
 	}
 
 	[Fact]
@@ -145,7 +144,7 @@ public class CharacterTests : GameTest
 	[Fact]
 	public void RestLastsItsTimeSurvivesARestartAndEnds()
 	{
-		CharacterManager.CharacterInfo rookie = Characters.GetCharacterInfo(101);
+		CharacterManager.CharacterInfo rookie = Characters.GetCharacterInfo(110);
 		CharacterManager.CharacterInfo rainbow = Characters.GetCharacterInfo(141);
 		Characters.Unlock(141);
 		rookie.StartColdDown();
@@ -162,13 +161,13 @@ public class CharacterTests : GameTest
 		Assert.All(updates, t => Assert.InRange(t, 58f, 60f));
 
 		CharacterManager restarted = new CharacterManager();
-		Assert.True(restarted.GetCharacterInfo(101).IsColdDown());
-		Assert.InRange(restarted.GetCharacterInfo(101).GetColdDownRemainingTime(), 58f, 60f);
+		Assert.True(restarted.GetCharacterInfo(110).IsColdDown());
+		Assert.InRange(restarted.GetCharacterInfo(110).GetColdDownRemainingTime(), 58f, 60f);
 
 		rookie.ClearColdDown();
 		Assert.False(rookie.IsColdDown());
 		Assert.Equal(0f, rookie.GetColdDownRemainingTime());
-		Assert.False(new CharacterManager().GetCharacterInfo(101).IsColdDown());
+		Assert.False(new CharacterManager().GetCharacterInfo(110).IsColdDown());
 
 		// a rest whose end time has passed is over
 		PlayerPrefs.SetString("CharacterManager.141", "1,1,0," + DateTime.UtcNow.AddSeconds(-1).Ticks);
@@ -216,7 +215,7 @@ public class CharacterTests : GameTest
 	[Fact]
 	public void RandomDrawGivesEachUnlockedCharacterOnceARound()
 	{
-		Assert.Equal(101, Characters.GetRandomCharacter().m_index); // the only unlocked one
+		Assert.Equal(110, Characters.GetRandomCharacter().m_index); // the only unlocked one
 		foreach (CharacterManager.CharacterInfo c in Characters.GetCharacterList()) Characters.Unlock(c.m_index);
 		Characters.ResetRandomCharList();
 		int all = Characters.GetCharacterList().Count;
