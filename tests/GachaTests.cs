@@ -88,21 +88,26 @@ public class GachaTests : GameTest
 	[Fact]
 	public void SpinCostsOncePerSpinAndWithoutCoinsOpensTheShop()
 	{
-		AllCharactersUnlocked(150);
+		AllCharactersUnlocked(250);
 		UIGachaCharacter gacha = OpenGacha();
 		gacha.ClickBtnSpin();
 		gacha.ClickBtnSpin();
 		gacha.ClickBtnBack();
-		Assert.Equal(50, Helper.GetCoin());
-		Assert.Equal(1, Chars.GetCharacterList().Count(c => c.level == 2));
+		Assert.Equal(150, Helper.GetCoin());
+		Assert.Equal(1, Chars.GetCharacterList().Sum(c => c.level - 1));
 		Transform popup = Popup(gacha, "PopupUpgradeChar");
 		Assert.True(RunUntil(() => popup.gameObject.activeInHierarchy, 300), Errors());
+
+		gacha.ClickBtnSpinAgainInCharacterGacha();
+		Assert.Equal(50, Helper.GetCoin());
+		Assert.True(RunUntil(() => popup.gameObject.activeInHierarchy, 300), Errors());
+		Assert.Equal(2, Chars.GetCharacterList().Sum(c => c.level - 1));
 
 		gacha.ClickBtnSpinAgainInCharacterGacha();
 		gacha.Spin();
 		Frames(2);
 		Assert.Equal(50, Helper.GetCoin());
-		Assert.Equal(1, Chars.GetCharacterList().Count(c => c.level == 2));
+		Assert.Equal(2, Chars.GetCharacterList().Sum(c => c.level - 1));
 		Assert.NotNull(Find<Shop>());
 
 		gacha.ClickBtnBackInCharacterGacha();
