@@ -19,6 +19,7 @@ public abstract class GameTest
 	protected GameTest()
 	{
 		Player.Clear();
+		Player.Log.Clear();
 		PlayerPrefs.DeleteAll();
 		Time.timeScale = 1f;
 		AudioListener.pause = false;
