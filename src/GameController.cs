@@ -472,6 +472,8 @@ public class GameController : SingletonBehaviour<GameController>
 			{
 				SetCharacterHeadToPosition(m_character, m_reviveFloor.GetCharacterPosition());
 			}
+			// The distance baseline follows the rewind, so the way back is not scored on resume.
+			m_lastCharacterPositionX = m_character.transform.position.x;
 		}
 		else if (m_currentGameState == eGameState.REVIVE_FOR_SKILL)
 		{
