@@ -189,8 +189,8 @@ public class CameraTutorialTests : GameTest
 
 	/// <summary>
 	/// The first death in an unpassed tutorial room puts the score back to the room's entry and
-	/// makes that the last reset; a later death in the room goes back to that last reset, though
-	/// the rewound room was entered again since. The character restarts at the room's start.
+	/// makes that the last reset; a later death in the room goes back to that last reset, and the
+	/// way run back over is not scored again. The character restarts at the room's start.
 	/// </summary>
 	[Fact]
 	public void TutorialRewindGoesBackToTheRoomStartThenTheLastReset()
