@@ -38,9 +38,15 @@ public class CharStage : MonoBehaviour
 		Home.m_charsScroll.GoToTube(tube.GetCharID(), false);
 	}
 
+	/// <summary>The character loaded in the room is the selected one (the first load may pick one itself).</summary>
 	private void OnCharacterLoaded(CharacterManager.CharacterInfo info)
 	{
-		Home.m_charsScroll.ShowTube(Singleton<CharacterManager>.Instance().GetSelectedCharacter(), false);
+		CharacterManager manager = Singleton<CharacterManager>.Instance();
+		if (info != null && info.m_index != manager.GetSelectedCharacter())
+		{
+			manager.SetSelectedCharacter(info.m_index);
+		}
+		Home.m_charsScroll.ShowTube(manager.GetSelectedCharacter(), false);
 	}
 
 	public bool CheckCharIsUnlock()
