@@ -137,10 +137,14 @@ public class RoomTests : GameTest
 		Assert.False(GalleryImage().gameObject.activeSelf);
 
 		ui.ClickBtnRoomGallery();
-		string first = GalleryImage().spriteName;
-		Assert.True(Loader.GetMainRoom().SelectRandomRoom());
 		string picked = GalleryImage().spriteName;
-		Assert.NotEqual(first, picked);
+		for (int i = 0; i < 6; i++)
+		{
+			string shown = picked;
+			Assert.True(Loader.GetMainRoom().SelectRandomRoom());
+			picked = GalleryImage().spriteName;
+			Assert.NotEqual(shown, picked);
+		}
 		RoomManager.RoomInfo room = Rooms.GetRoomList().First(r => r.m_prefabName == picked);
 		Assert.True(room.m_isUnlocked);
 		Frames(60);
