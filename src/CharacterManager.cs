@@ -241,13 +241,9 @@ public class CharacterManager
 
 	public CharacterManager()
 	{
-		foreach (string line in Resources.Load<TextAsset>("characters").text.Split('\n'))
+		foreach (string[] f in Helper.ReadRows("characters"))
 		{
-			string l = line.Trim();
-			if (l.Length > 0 && !l.StartsWith("#"))
-			{
-				m_list.Add(new CharacterInfo(Array.ConvertAll(l.Split('|'), s => s.Trim())));
-			}
+			m_list.Add(new CharacterInfo(f));
 		}
 	}
 

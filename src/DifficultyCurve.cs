@@ -21,14 +21,8 @@ public class DifficultyCurve : SingletonBehaviour<DifficultyCurve>
 		if (m_curve == null)
 		{
 			m_curve = new List<Data>();
-			foreach (string line in Resources.Load<TextAsset>("difficulty").text.Split('\n'))
+			foreach (string[] f in Helper.ReadRows("difficulty"))
 			{
-				string l = line.Trim();
-				if (l.Length == 0 || l[0] == '#')
-				{
-					continue;
-				}
-				string[] f = l.Split('|');
 				Data d = new Data();
 				d.Difficulty = int.Parse(f[1]);
 				d.GameSpeed = float.Parse(f[2], CultureInfo.InvariantCulture);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +7,24 @@ using UnityEngine;
 /// </summary>
 public static class Helper
 {
+	/// <summary>
+	/// Rows of the data file Resources/name.txt: fields split at '|' and trimmed, '#' comment
+	/// lines skipped.
+	/// </summary>
+	public static List<string[]> ReadRows(string name)
+	{
+		List<string[]> rows = new List<string[]>();
+		foreach (string line in Resources.Load<TextAsset>(name).text.Split('\n'))
+		{
+			string l = line.Trim();
+			if (l.Length > 0 && !l.StartsWith("#"))
+			{
+				rows.Add(System.Array.ConvertAll(l.Split('|'), f => f.Trim()));
+			}
+		}
+		return rows;
+	}
+
 	public static GameController GetGameController()
 	{
 		return SingletonBehaviour<GameController>.Instance();

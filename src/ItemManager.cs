@@ -21,7 +21,7 @@ public class ItemManager
 	public ItemManager()
 	{
 		int equipped = PlayerPrefs.GetInt(KEY + "Equipped", -1);
-		foreach (string[] f in ProductData.ReadRows("items"))
+		foreach (string[] f in Helper.ReadRows("items"))
 		{
 			int type = int.Parse(f[0]);
 			m_items[type] = new Item { name = f[1], desc = f[2],

@@ -43,7 +43,7 @@ public class MissionManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
-		foreach (string[] f in ProductData.ReadRows("missions"))
+		foreach (string[] f in Helper.ReadRows("missions"))
 		{
 			m_missions.Add(new RoDMission { m_id = int.Parse(f[0]), m_desc = f[1],
 				m_event = (MissionEvent)Enum.Parse(typeof(MissionEvent), f[2]), m_target = int.Parse(f[3]), m_rewardGold = int.Parse(f[4]) });

@@ -20,7 +20,7 @@ public class PowerupManager
 
 	public PowerupManager()
 	{
-		foreach (string[] f in ProductData.ReadRows("powerups"))
+		foreach (string[] f in Helper.ReadRows("powerups"))
 		{
 			int type = int.Parse(f[0]);
 			m_powerups[type] = new Powerup { _Name = f[1], _Desc = f[2], _Price = int.Parse(f[3]),

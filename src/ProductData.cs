@@ -17,31 +17,7 @@ public static class ProductData
 
 	private static List<string[]> Rows
 	{
-		get { return s_rows ?? (s_rows = ReadRows("products")); }
-	}
-
-	/// <summary>
-	/// Rows of Resources/name.txt: fields split at '|' and trimmed, '#' comment lines skipped. The
-	/// mission, item and power-up managers read their files with it too.
-	/// </summary>
-	public static List<string[]> ReadRows(string name)
-	{
-		List<string[]> rows = new List<string[]>();
-		foreach (string line in Resources.Load<TextAsset>(name).text.Split('\n'))
-		{
-			string l = line.Trim();
-			if (l.Length == 0 || l.StartsWith("#"))
-			{
-				continue;
-			}
-			string[] f = l.Split('|');
-			for (int i = 0; i < f.Length; ++i)
-			{
-				f[i] = f[i].Trim();
-			}
-			rows.Add(f);
-		}
-		return rows;
+		get { return s_rows ?? (s_rows = Helper.ReadRows("products")); }
 	}
 
 	public static List<Product> GetCoinProducts()

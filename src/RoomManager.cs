@@ -92,14 +92,8 @@ public class RoomManager
 	private void Load(bool readSaved)
 	{
 		m_rooms = new List<RoomInfo>();
-		foreach (string line in Resources.Load<TextAsset>("rooms").text.Split('\n'))
+		foreach (string[] f in Helper.ReadRows("rooms"))
 		{
-			string l = line.Trim();
-			if (l.Length == 0 || l[0] == '#')
-			{
-				continue;
-			}
-			string[] f = l.Split('|');
 			RoomInfo info = new RoomInfo();
 			info.m_index = int.Parse(f[0]);
 			info.m_name = f[1].Trim();

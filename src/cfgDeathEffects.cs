@@ -30,14 +30,8 @@ public class cfgDeathEffects : MonoBehaviour
 
 	void Awake()
 	{
-		foreach (string raw in Resources.Load<TextAsset>("deatheffects").text.Split('\n'))
+		foreach (string[] f in Helper.ReadRows("deatheffects"))
 		{
-			string line = raw.Trim();
-			if (line.Length == 0 || line.StartsWith("#"))
-			{
-				continue;
-			}
-			string[] f = line.Split('|');
 			sDeathEffectParams p = new sDeathEffectParams();
 			p.death = (CharacterBase.eCharacterDeathCause)Enum.Parse(typeof(CharacterBase.eCharacterDeathCause), f[0]);
 			p.slowmo = bool.Parse(f[1]);

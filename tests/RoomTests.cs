@@ -35,7 +35,7 @@ public class RoomTests : GameTest
 	public void MainRoomShowsACapsuleForEachCharacterAndTheSelectedOneOnStage()
 	{
 		FinishTutorial();
-		Chars.GetCharacterInfo(101).StartColdDown();
+		Chars.GetCharacterInfo(110).StartColdDown();
 		Chars.Unlock(141);
 		while (Chars.GetCharacterInfo(141).IsUpgradeable()) Chars.GetCharacterInfo(141).Upgrade();
 		Boot();
@@ -44,14 +44,14 @@ public class RoomTests : GameTest
 		foreach (var info in Chars.GetCharacterList())
 			Assert.NotNull(Tube("Char_" + info.m_index).charObject);
 		Assert.Equal(Color.grey.r, Glass(Tube("Char_106")).color.r);
-		Assert.Equal(new Color(1, 0, 0, 1), Glass(Tube("Char_101")).color);
-		Assert.NotEqual("", Tube("Char_101").transform.Find("m_cooldownText").GetComponent<Text>().text);
+		Assert.Equal(new Color(1, 0, 0, 1), Glass(Tube("Char_110")).color);
+		Assert.NotEqual("", Tube("Char_110").transform.Find("m_cooldownText").GetComponent<Text>().text);
 		Assert.Equal("HighlightBackGlass", Glass(Tube("Char_141")).sprite.name);
 		Assert.Equal("NormalBackGlass", Glass(Tube("Char_107")).sprite.name);
 
-		// 101 rests, so the room loads another character: the stage and the selection follow it
+		// 110 rests, so the room loads another character: the stage and the selection follow it
 		int inRoom = Game.GetCharacter().GetCharacterID();
-		Assert.NotEqual(101, inRoom);
+		Assert.NotEqual(110, inRoom);
 		Assert.Equal(inRoom, Chars.GetSelectedCharacter());
 		Assert.NotNull(Tube("Stage_" + inRoom));
 	}
