@@ -134,15 +134,7 @@ public class CameraTutorialTests : GameTest
 	[Fact]
 	public void NewPlayerTutorialComicRewindPopupAndOnYourOwnMessage()
 	{
-		Boot(false);
-		Frames(120);
-		UIComic comic = Find<UIComic>();
-		Assert.NotNull(comic);
-		Assert.Null(Find<UIMain>());
-		comic.OnClickNext();
-		comic.OnClickNext();
-		comic.OnClickNext();
-		Assert.True(RunUntil(() => Find<UIIntroScreen>() == null && Find<UIMain>() != null), Errors());
+		BootNewPlayer();
 
 		StartRun();
 		Assert.False(PauseShows());

@@ -68,6 +68,20 @@ public abstract class GameTest
 		if (pastComic) Assert.True(RunUntil(() => Find<UIIntroScreen>() == null && Find<UIMain>() != null), "the main room did not show" + Errors());
 	}
 
+	/// <summary>A new player: the comic shows first; three taps go through it to the main room.</summary>
+	protected static void BootNewPlayer()
+	{
+		Boot(false);
+		Frames(120);
+		UIComic comic = Find<UIComic>();
+		Assert.NotNull(comic);
+		Assert.Null(Find<UIMain>());
+		comic.OnClickNext();
+		comic.OnClickNext();
+		comic.OnClickNext();
+		Assert.True(RunUntil(() => Find<UIIntroScreen>() == null && Find<UIMain>() != null), Errors());
+	}
+
 	/// <summary>The errors logged so far, for a failing assertion's message.</summary>
 	protected static string Errors()
 	{
