@@ -11,7 +11,7 @@ public class AudioManager : SingletonBehaviour<AudioManager>
 
 	public AudioSource Play(AudioClip clip, Transform place, bool loop = false)
 	{
-		AudioSource source = m_sources.Find(s => s != null && !s.isPlaying);
+		AudioSource source = m_sources.Find(s => !s.isPlaying);
 		if (source == null)
 		{
 			source = new GameObject("Sound").AddComponent<AudioSource>();

@@ -16,7 +16,7 @@ public class CameraFollow : MonoBehaviour
 	private const float DEFAULT_OFFSET_X = 0.125f;
 	private const int SHAKE_FRAMES = 20;
 
-	private static CameraFollow s_current;
+	private static CameraFollow m_current;
 
 	public Transform m_trackTarget;
 
@@ -41,7 +41,7 @@ public class CameraFollow : MonoBehaviour
 
 	void Awake()
 	{
-		s_current = this;
+		m_current = this;
 		m_camera = GetComponent<Camera>();
 		InitOrthographicSize = m_camera.orthographicSize;
 	}
@@ -55,15 +55,11 @@ public class CameraFollow : MonoBehaviour
 	/// <summary>Sets the offset and x smoothing of the current camera; deltaTime caps the frame time the smoothing uses.</summary>
 	public static void SetOffset(float offsetX, float offsetY, float smoothXTime, float maxSpeed, float deltaTime)
 	{
-		if (s_current == null)
-		{
-			return;
-		}
-		s_current.m_offsetX = offsetX;
-		s_current.m_offsetY = offsetY;
-		s_current.m_smoothX = smoothXTime;
-		s_current.m_maxSpeed = maxSpeed;
-		s_current.m_maxDeltaTime = deltaTime;
+		m_current.m_offsetX = offsetX;
+		m_current.m_offsetY = offsetY;
+		m_current.m_smoothX = smoothXTime;
+		m_current.m_maxSpeed = maxSpeed;
+		m_current.m_maxDeltaTime = deltaTime;
 	}
 
 	public void SetMinYAndMaxY(float minY, float maxY)
@@ -96,20 +92,15 @@ public class CameraFollow : MonoBehaviour
 
 	public static void Shake(eShakeType type)
 	{
-		if (s_current == null)
-		{
-			return;
-		}
-		s_current.m_shakeAmp = (type == eShakeType.SHAKE_TYPE_DIE) ? 0.3f : 0.5f;
-		s_current.m_shakeFrames = SHAKE_FRAMES;
+		m_current.m_shakeAmp = (type == eShakeType.SHAKE_TYPE_DIE) ? 0.3f : 0.5f;
+		m_current.m_shakeFrames = SHAKE_FRAMES;
 	}
 
 	void LateUpdate()
 	{
 		Vector3 pos = transform.position - m_shakeOffset;
 		float dt = Mathf.Min(Time.deltaTime, m_maxDeltaTime);
-		CameraZoom zoom = GetComponent<CameraZoom>();
-		if (m_trackTarget != null && dt > 0f && !(zoom != null && zoom.IsZooming))
+		if (m_trackTarget != null && dt > 0f && !GetComponent<CameraZoom>().IsZooming)
 		{
 			float size = m_camera.orthographicSize;
 			Vector3 target = m_trackTarget.position;

@@ -17,7 +17,6 @@ public class CameraMove : MonoBehaviour
 	public event System.Action OnCameraMoveBack;
 
 	private Vector3 m_mainPos;
-	private float m_mainSize;
 	private Vector3 m_target;
 	private float m_speed;
 	private bool m_moving = false;
@@ -25,7 +24,6 @@ public class CameraMove : MonoBehaviour
 	void Start()
 	{
 		m_mainPos = transform.position;
-		m_mainSize = GetComponent<Camera>().orthographicSize;
 	}
 
 	public void Move()
@@ -67,10 +65,8 @@ public class CameraMove : MonoBehaviour
 		transform.position = m_mainPos;
 	}
 
-	/// <summary>Back to the main view and its size, which the room gallery may have changed.</summary>
 	public void ReturnFromRoomGallery()
 	{
-		GetComponent<Camera>().orthographicSize = m_mainSize;
 		MoveBack();
 	}
 

@@ -88,7 +88,7 @@ public class CameraZoom : MonoBehaviour
 			return;
 		}
 
-		float step = (ZoomInSpeed > 0f) ? ZoomInSpeed * dt : 1f;
+		float step = ZoomInSpeed * dt;
 		m_t = Mathf.Clamp01(m_t + ((m_phase == Phase.In) ? step : -step));
 		transform.position = Vector3.Lerp(m_fromPos, m_toPos, m_t);
 		m_camera.orthographicSize = Mathf.Lerp(m_fromSize, m_fromSize * ZoomInRatio, m_t);

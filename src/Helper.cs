@@ -137,12 +137,7 @@ public static class Helper
 	/// </summary>
 	public static GameObject LoadVFX(string path, Vector3 pos, bool keep)
 	{
-		Object prefab = Resources.Load(path);
-		if (prefab == null)
-		{
-			return null;
-		}
-		GameObject go = Object.Instantiate(prefab, pos, Quaternion.identity) as GameObject;
+		GameObject go = Object.Instantiate(Resources.Load(path), pos, Quaternion.identity) as GameObject;
 		foreach (ParticleSystem ps in go.GetComponentsInChildren<ParticleSystem>())
 		{
 			ps.Play();

@@ -30,6 +30,6 @@ public static class TextHelper
 			}
 		}
 		string text;
-		return key != null && m_texts.TryGetValue(key, out text) ? text : key;
+		return m_texts.TryGetValue(key, out text) ? text : key;
 	}
 }

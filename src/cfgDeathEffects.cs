@@ -54,13 +54,8 @@ public class cfgDeathEffects : MonoBehaviour
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>
-	/// A cause without a line gives the default (death NONE), which GameController ignores.
-	/// </summary>
 	public sDeathEffectParams GetDeathEffectParams(CharacterBase.eCharacterDeathCause cause)
 	{
-		sDeathEffectParams p;
-		m_params.TryGetValue(cause, out p);
-		return p;
+		return m_params[cause];
 	}
 }

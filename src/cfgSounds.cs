@@ -1,8 +1,7 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Background music clips, loaded from Resources/Sounds/&lt;SoundID&gt; once each.
+/// Background music clips, loaded from Resources/Sounds/&lt;SoundID&gt;.
 /// </summary>
 public static class cfgSounds
 {
@@ -18,16 +17,8 @@ public static class cfgSounds
 		BGM_3_Playing,
 	}
 
-	private static Dictionary<SoundID, AudioClip> m_clips = new Dictionary<SoundID, AudioClip>();
-
 	public static AudioClip GetAudioClip(SoundID id)
 	{
-		AudioClip clip;
-		if (!m_clips.TryGetValue(id, out clip))
-		{
-			clip = Resources.Load<AudioClip>("Sounds/" + id);
-			m_clips[id] = clip;
-		}
-		return clip;
+		return Resources.Load<AudioClip>("Sounds/" + id);
 	}
 }

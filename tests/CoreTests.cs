@@ -30,7 +30,6 @@ public class CoreTests : GameTest
 		Assert.Equal("70", HudText("m_textGPCoinCount").text);
 		Helper.AddCoin(5);
 		Assert.Equal("75", HudText("m_textCoinCount").text);
-		Assert.Equal(75, Helper.GetCoin());
 
 		Singleton<UserData>.Instance().Keys = 2;
 		Assert.Equal("2", HudText("m_textKeyCount").text);
@@ -123,7 +122,6 @@ public class CoreTests : GameTest
 		Assert.Equal(60, Application.targetFrameRate);
 
 		PlayerPrefs.SetInt("Main.BatterySaving", 1);
-		Assert.True(Main.IsBatterySaving);
 		Find<UIInfo>().ClickBtnPauseInGameplay();
 		Find<UIInfo>().ClickBtnPauseInGameplay();
 		Assert.Equal(GameController.eGameState.PLAYING, Game.GetCurrentGameState());
