@@ -16,10 +16,6 @@ public class BtnItem : MonoBehaviour
 	public void RefreshState()
 	{
 		ItemManager.Item item = Helper.GetItemManager().GetItemInfo(itemType);
-		Text text = GetComponentInChildren<Text>();
-		if (item != null && text != null)
-		{
-			text.text = item.name + (item.isEquipped ? " (Equipped)" : item.isOwned ? " (Owned)" : "");
-		}
+		GetComponentInChildren<Text>().text = item.name + (item.isEquipped ? " (Equipped)" : item.isOwned ? " (Owned)" : "");
 	}
 }

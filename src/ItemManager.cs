@@ -56,13 +56,9 @@ public class ItemManager
 
 	public void UnlockItem(int type)
 	{
-		Item item = GetItemInfo(type);
-		if (item != null)
-		{
-			item.isOwned = true;
-			PlayerPrefs.SetInt(KEY + "Owned" + type, 1);
-			PlayerPrefs.Save();
-		}
+		GetItemInfo(type).isOwned = true;
+		PlayerPrefs.SetInt(KEY + "Owned" + type, 1);
+		PlayerPrefs.Save();
 	}
 
 	/// <summary>
@@ -70,8 +66,7 @@ public class ItemManager
 	/// </summary>
 	public void SetEquipItem(int type)
 	{
-		Item item = GetItemInfo(type);
-		if (item == null || !item.isOwned)
+		if (!GetItemInfo(type).isOwned)
 		{
 			return;
 		}

@@ -32,7 +32,7 @@ public class MissionManager : MonoBehaviour
 
 	public static bool IsRewardEnabled
 	{
-		get { return Instance != null && Instance.PeekCompeleteMission() != null; }
+		get { return Instance.PeekCompeleteMission() != null; }
 	}
 
 	public bool IsAllComplete
@@ -104,7 +104,7 @@ public class MissionManager : MonoBehaviour
 	/// </summary>
 	public static void OnEvent(MissionEvent e, object arg)
 	{
-		if (Instance == null || !IsEnabled)
+		if (!IsEnabled)
 		{
 			return;
 		}
@@ -128,7 +128,7 @@ public class MissionManager : MonoBehaviour
 
 	public static MissionDataCounter GetCounter(int i)
 	{
-		return Instance != null && i >= 0 && i < Instance.m_counters.Count ? Instance.m_counters[i] : null;
+		return i < Instance.m_counters.Count ? Instance.m_counters[i] : null;
 	}
 
 	/// <summary>

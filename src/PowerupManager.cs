@@ -41,7 +41,7 @@ public class PowerupManager
 	public void PurchaseItem(int type)
 	{
 		Powerup p = GetItemInfo(type);
-		if (p == null || Helper.GetCoin() < p._Price)
+		if (Helper.GetCoin() < p._Price)
 		{
 			return;
 		}

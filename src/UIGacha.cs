@@ -98,7 +98,6 @@ public class UIGacha : MonoBehaviour
 
 	public void ClickBtnAwesome()
 	{
-		UnlockUI();
 		OnBtnAwesomeDown();
 	}
 

@@ -27,13 +27,8 @@ public class UIGameOver : MonoBehaviour
 	void Start()
 	{
 		int score = SingletonBehaviour<GameController>.Instance().GetDistance();
-		int bonus = 0;
 		CharacterManager cm = Singleton<CharacterManager>.Instance();
-		CharacterManager.CharacterInfo info = cm.GetCharacterInfo(cm.GetSelectedCharacter());
-		if (info != null)
-		{
-			bonus = (int)(score * info.GetBonusNumber() / 100f);
-		}
+		int bonus = (int)(score * cm.GetCharacterInfo(cm.GetSelectedCharacter()).GetBonusNumber() / 100f);
 
 		m_textScore.text = score.ToString();
 		m_textLevelScore.text = "0";

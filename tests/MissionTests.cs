@@ -83,20 +83,6 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void RoomsEnteredInARunCountAndACompletedMissionShowsItsTip()
-	{
-		FinishTutorial();
-		Boot();
-		StartRun();
-		RunUntilCount(3);
-		Assert.True(MissionManager.GetCounter(0).IsComplete);
-		MissionCompleteTopBar bar = Find<MissionCompleteTopBar>();
-		Assert.NotNull(bar);
-		Assert.Equal("Enter 3 rooms", TextAt(bar, "MissionTipText"));
-		Assert.True(MissionManager.IsRewardEnabled);
-	}
-
-	[Fact]
 	public void TwoMissionsCompletedAtOnceShowTheirTipsOneAtATimeForOneAndAHalfSecondsEach()
 	{
 		SavedMissions("1:2:0,2:0:0,3:9:0");

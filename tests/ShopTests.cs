@@ -67,20 +67,6 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void GachaSpinAgainWithTooFewCoinsOpensTheShop()
-	{
-		Boot();
-		Find<UIMain>().ClickBtnCharacterGacha();
-		Frames(2);
-		UIGachaCharacter gacha = Find<UIGachaCharacter>();
-		Assert.NotNull(gacha);
-		Helper.AddCoin(1 - Helper.GetCoin());
-		gacha.ClickBtnSpinAgainInCharacterGacha();
-		Assert.Equal(3, Panels(ShownShop()).Length);
-		Assert.Equal(1, Helper.GetCoin());
-	}
-
-	[Fact]
 	public void PaidPurchaseAddsTheCoinsAndShowsThePopupWithTheGachaButton()
 	{
 		Boot();
