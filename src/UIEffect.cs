@@ -3,12 +3,9 @@ using UnityEngine.UI;
 
 public static class UIEffect
 {
+	/// <summary>Plays the button's "Flash" animation.</summary>
 	public static void SetButtonFlash(Button button)
 	{
-		Animator anim = button.GetComponent<Animator>();
-		if (anim != null)
-		{
-			anim.Play("Flash");
-		}
+		button.GetComponent<Animator>().Play("Flash");
 	}
 }
