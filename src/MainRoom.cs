@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The room a run starts from: the capsules of the characters, the stage capsule and the room gallery.
-/// It reports only the character leaving it (GameController makes it active itself).
+/// It does not report the character entering it (GameController makes it active itself).
 /// </summary>
 public class MainRoom : Room
 {

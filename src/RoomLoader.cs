@@ -109,7 +109,7 @@ public class RoomLoader : SingletonBehaviour<RoomLoader>
 			RoomManager.RoomInfo info = SingletonBehaviour<RoomOrderLogic>.Instance().PickNextRoom(nextTargetRoom, m_rooms);
 			nextTargetRoom = null;
 			Room last = m_rooms.Count > 0 ? m_rooms[m_rooms.Count - 1] : m_mainRoom;
-			Room room = Spawn(info, last != null ? last.GetRightEdge() : Vector3.zero);
+			Room room = Spawn(info, last.GetRightEdge());
 			RoomBase roomBase = room as RoomBase;
 			if (roomBase != null)
 			{

@@ -96,19 +96,19 @@ public class RoomManager
 		{
 			RoomInfo info = new RoomInfo();
 			info.m_index = int.Parse(f[0]);
-			info.m_name = f[1].Trim();
-			info.m_enName = f[2].Trim();
-			info.m_prefabName = f[3].Trim();
-			info.m_kind = f[4].Trim();
-			info.m_isUnlocked = f[5].Trim() == "1";
-			info.m_unlockable = f[6].Trim() == "1";
+			info.m_name = f[1];
+			info.m_enName = f[2];
+			info.m_prefabName = f[3];
+			info.m_kind = f[4];
+			info.m_isUnlocked = f[5] == "1";
+			info.m_unlockable = f[6] == "1";
 			info.m_maxLevel = int.Parse(f[7]);
 			info.CoinLevel = int.Parse(f[8]);
 			info.RoomLevel = 1;
-			info.m_originStory = f[9].Trim();
-			info.Action = f[10].Trim();
-			info.TutorialMessageKey = f[11].Trim();
-			info.TeachAniName = f[12].Trim();
+			info.m_originStory = f[9];
+			info.Action = f[10];
+			info.TutorialMessageKey = f[11];
+			info.TeachAniName = f[12];
 
 			// saved: unlocked,level,coin level,passed,revived
 			string saved = readSaved ? PlayerPrefs.GetString(KEY + info.m_index, "") : "";

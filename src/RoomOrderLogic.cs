@@ -6,14 +6,12 @@ using System.Collections.Generic;
 /// </summary>
 public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
 {
-	/// <summary>After every this many entered rooms a transition or reward room follows.</summary>
+	/// <summary>After every this many rooms entered in a run a transition or reward room follows.</summary>
 	private const int SPECIAL_ROOM_EVERY = 4;
 
-	private int m_enteredCount;
-
+	/// <summary>Nothing to keep: the rooms entered in the run are GameController's count (GetEnteredRoom).</summary>
 	public void OnEnterRoom(RoomBase room)
 	{
-		m_enteredCount++;
 	}
 
 	public void OnExitRoom(RoomBase room)
@@ -47,12 +45,9 @@ public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
 
 		Room last = placed.Count > 0 ? placed[placed.Count - 1] : null;
 		int lastID = last != null ? last.GetRoomID() : 0;
-		bool special = m_enteredCount > 0 && m_enteredCount % SPECIAL_ROOM_EVERY == 0 && !(last is TransitionRoom || last is RewardRoom);
+		int entered = SingletonBehaviour<GameController>.Instance().GetEnteredRoom();
+		bool special = entered > 0 && entered % SPECIAL_ROOM_EVERY == 0 && !(last is TransitionRoom || last is RewardRoom);
 		List<RoomManager.RoomInfo> choices = rooms.FindAll(r => r.m_isUnlocked && (r.m_kind != "Room") == special && r.m_index != lastID);
-		if (choices.Count == 0)
-		{
-			choices = rooms.FindAll(r => r.m_isUnlocked && r.m_kind == "Room");
-		}
 		return choices[Random.Range(0, choices.Count)];
 	}
 }

@@ -9,9 +9,6 @@ public class SkillMessageInit : MonoBehaviour
 	public void Init(int characterID)
 	{
 		CharacterManager.CharacterInfo info = Singleton<CharacterManager>.Instance().GetCharacterInfo(characterID);
-		if (m_text != null)
-		{
-			m_text.text = info != null ? info._skillName : string.Empty;
-		}
+		m_text.text = info != null ? info._skillName : string.Empty;
 	}
 }

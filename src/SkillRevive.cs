@@ -19,7 +19,7 @@ public class SkillRevive : MonoBehaviour
 	/// <summary>True when this death is taken: the character is reviving until RewindFinish.</summary>
 	public bool TakeDeath()
 	{
-		if (s_usedThisRun || m_isReviving)
+		if (s_usedThisRun)
 		{
 			return false;
 		}

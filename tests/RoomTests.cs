@@ -77,6 +77,13 @@ public class RoomTests : GameTest
 		DifficultyCurve.Data third = SingletonBehaviour<DifficultyCurve>.Instance().Get(2);
 		Assert.Equal(third.GameSpeed, Time.timeScale);
 		Assert.Equal(third.BackgroundMusicPitch, Singleton<GameManager>.Instance().GetGlobal().GetComponent<AudioSource>().pitch);
+
+		// after every 4 rooms entered in a run a transition or reward room follows; a new run starts over
+		RunToNextRoom(previous);
+		Assert.True(RunUntil(() => Loader.GetNextRoom() is TransitionRoom || Loader.GetNextRoom() is RewardRoom, 60), "no transition or reward room");
+		Game.PlayAgain();
+		Assert.True(RunUntil(() => Find<UIMain>() != null && Loader.GetNextRoom() != null, 600), "no main room" + Errors());
+		Assert.False(Loader.GetNextRoom() is TransitionRoom || Loader.GetNextRoom() is RewardRoom, Loader.GetNextRoom().name);
 	}
 
 	[Fact]
