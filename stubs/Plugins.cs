@@ -1,33 +1,22 @@
-// Stand-ins for the plug-ins the scripts call: the Spine runtime (SkeletonAnimation remembers its
-// animation, skin and colour), 2D Toolkit (tk2dSprite remembers its sprite and colour) and iTween
-// (MoveTo really moves the object over the given time, then sends its onComplete message).
+// Stand-ins for the plug-ins the scripts call: the Spine runtime (SkeletonAnimation keeps its colour
+// and time scale; nothing is animated or drawn), 2D Toolkit (tk2dSprite remembers its sprite and
+// colour) and iTween (MoveTo really moves the object over the given time, then sends its onComplete
+// message).
 using System.Collections;
 using UnityEngine;
 
 namespace Spine
 {
-	public class TrackEntry
-	{
-		public string AnimationName;
-		public bool Loop;
-	}
-
 	public class AnimationState
 	{
 		public float TimeScale = 1f;
-		public TrackEntry Current { get; private set; }
-
-		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
-		{
-			return Current = new TrackEntry { AnimationName = animationName, Loop = loop };
-		}
+		public void SetAnimation(int trackIndex, string animationName, bool loop) { }
 	}
 
 	public class Skeleton
 	{
-		public float r = 1f, g = 1f, b = 1f, a = 1f;
-		public string SkinName { get; private set; } = "default";
-		public void SetSkin(string skinName) { SkinName = skinName; }
+		public float r = 1f, g = 1f, b = 1f;
+		public void SetSkin(string skinName) { }
 	}
 }
 
@@ -44,7 +33,6 @@ public class SkeletonAnimation : Spine.Unity.SkeletonRenderer
 {
 	readonly Spine.AnimationState m_state = new Spine.AnimationState();
 	public Spine.AnimationState state { get { return m_state; } }
-	public string AnimationName { get { return m_state.Current == null ? null : m_state.Current.AnimationName; } }
 }
 
 public class tk2dSprite : MonoBehaviour

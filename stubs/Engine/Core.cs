@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return s_timeScale; } set { s_timeScale = Math.Max(0f, value); } }
 
@@ -44,23 +43,22 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width = 1920, height = 1080;
 		public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080 }; } }
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
+		/// <summary>Nothing is drawn, so the resolution does not matter.</summary>
+		public static void SetResolution(int width, int height, bool fullscreen) { }
 	}
 
 	public static class Debug
 	{
+		/// <summary>Every line goes to Player.Log; errors and exceptions also to standard error.</summary>
 		static void Write(string kind, object message)
 		{
 			string line = kind + message;
 			Player.Log.Add(line);
-			if (Player.EchoLog || kind != "") Console.Error.WriteLine(line);
+			if (kind != "") Console.Error.WriteLine(line);
 		}
 
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
-		public static void LogWarning(object message) { Write("", "Warning: " + message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogError(object message, Object context) { Write("Error: ", message + " (" + (context ? context.name : "null") + ")"); }
 		public static void LogException(Exception e) { Write("Exception: ", e); }
@@ -75,7 +73,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { s_values[key] = value; }
 		public static void SetFloat(string key, float value) { s_values[key] = value; }
 		public static void SetString(string key, string value) { s_values[key] = value; }
-		public static bool HasKey(string key) { return s_values.ContainsKey(key); }
 		public static void DeleteKey(string key) { s_values.Remove(key); }
 		public static void DeleteAll() { s_values.Clear(); }
 		/// <summary>Prefs live in memory for the life of the process.</summary>
@@ -98,23 +95,20 @@ namespace UnityEngine
 	}
 
 	public class Sprite : Object { }
-	public class Texture2D : Object { }
-	public class Material : Object { }
 
+	/// <summary>A placeholder clip lasts one second.</summary>
 	public class AudioClip : Object
 	{
 		public float length { get { return 1f; } }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float m_seconds;
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal System.Collections.IEnumerator routine;
@@ -124,12 +118,11 @@ namespace UnityEngine
 		internal bool done;
 	}
 
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal int m_frame = Time.frameCount;
 		/// <summary>Done from the frame after the request.</summary>
 		public bool isDone { get { return Time.frameCount > m_frame; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public class ResourceRequest : AsyncOperation
@@ -145,7 +138,6 @@ namespace UnityEngine
 	{
 		[SerializeField] float m_OrthographicSize = 5f;
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public bool orthographic = true;
 
 		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
 		public static Camera main
@@ -170,21 +162,38 @@ namespace UnityEngine
 		[SerializeField] AudioClip m_Clip;
 		[SerializeField] bool m_Loop;
 		[SerializeField] float m_Pitch = 1f, m_Volume = 1f;
-		bool m_playing, m_paused;
+		bool m_playing;
+		float m_playedUntil, m_pausedAt = -1f;
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = value; } }
 		public int priority = 128;
 		public bool ignoreListenerVolume;
-		public bool mute;
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
-		/// <summary>Playing from Play() until Stop() or Pause(), when a clip is set.</summary>
-		public bool isPlaying { get { return m_playing && !m_paused && m_Clip != null; } }
-		public void Play() { m_playing = true; m_paused = false; }
-		public void Stop() { m_playing = false; m_paused = false; }
-		public void Pause() { m_paused = true; }
-		public void UnPause() { m_paused = false; }
+		/// <summary>Playing from Play() until Stop() or Pause(), or until a clip that does not loop
+		/// has played its length (real time; the time paused does not count).</summary>
+		public bool isPlaying
+		{
+			get { return m_playing && m_pausedAt < 0f && m_Clip != null && (m_Loop || Time.unscaledTime < m_playedUntil); }
+		}
+
+		public void Play()
+		{
+			m_playing = true;
+			m_pausedAt = -1f;
+			m_playedUntil = Time.unscaledTime + (m_Clip != null ? m_Clip.length : 0f);
+		}
+
+		public void Stop() { m_playing = false; m_pausedAt = -1f; }
+		public void Pause() { if (m_pausedAt < 0f) m_pausedAt = Time.unscaledTime; }
+
+		public void UnPause()
+		{
+			if (m_pausedAt < 0f) return;
+			m_playedUntil += Time.unscaledTime - m_pausedAt;
+			m_pausedAt = -1f;
+		}
 	}
 
 	public struct AnimatorStateInfo
@@ -198,11 +207,9 @@ namespace UnityEngine
 	{
 		string m_state = "";
 		public float speed = 1f;
-		public string CurrentState { get { return m_state; } }
 		public void Play(string stateName) { m_state = stateName; }
 		public void Play(string stateName, int layer, float normalizedTime = 0f) { m_state = stateName; }
 		public void Play(int stateNameHash) { m_state = "#" + stateNameHash; }
-		public void Play(int stateNameHash, int layer, float normalizedTime = 0f) { m_state = "#" + stateNameHash; }
 		public void SetTrigger(string name) { m_state = name; }
 		public void Rebind() { m_state = ""; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_name = m_state }; }
@@ -212,9 +219,8 @@ namespace UnityEngine
 	{
 		[SerializeField] float m_Duration = 1f;
 		public float duration { get { return m_Duration; } set { m_Duration = value; } }
-		public bool isPlaying { get; private set; }
-		public void Play(bool withChildren = true) { isPlaying = true; }
-		public void Stop(bool withChildren = true) { isPlaying = false; }
+		public void Play(bool withChildren = true) { }
+		public void Stop(bool withChildren = true) { }
 	}
 
 	public class Renderer : Behaviour
@@ -239,10 +245,9 @@ namespace UnityEngine
 	public class BoxCollider : Collider { }
 	public class Collider2D : Behaviour { }
 	public class BoxCollider2D : Collider2D { }
-	public class CircleCollider2D : Collider2D { }
 
-	public enum ForceMode2D { Force, Impulse }
-	public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
+	public enum ForceMode2D { Force }
+	public enum RigidbodyInterpolation2D { None, Interpolate }
 
 	/// <summary>Its velocity moves the object each frame (scaled time); no gravity, no collisions.</summary>
 	public sealed class Rigidbody2D : Component
@@ -253,10 +258,10 @@ namespace UnityEngine
 		public RigidbodyInterpolation2D interpolation;
 		public float mass { get { return m_Mass; } set { m_Mass = value; } }
 
-		/// <summary>A force acts for one 0.02 s physics step; an impulse at once.</summary>
+		/// <summary>A force acts for one 0.02 s physics step.</summary>
 		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
 		{
-			velocity += force / m_Mass * (mode == ForceMode2D.Force ? 0.02f : 1f);
+			velocity += force / m_Mass * 0.02f;
 		}
 	}
 }

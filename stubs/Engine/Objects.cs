@@ -74,8 +74,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public void SetActive(bool value)
 		{
 			if (m_activeSelf == value) return;
@@ -148,20 +146,11 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && !mb.m_destroyed) Player.CallMethod(mb, methodName, value, false);
 		}
 
-		/// <summary>The first active scene object with that name, or that path from a root ("a/b").</summary>
+		/// <summary>The first active scene object with that name.</summary>
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject go in Player.SceneObjects())
-			{
-				if (!go.activeInHierarchy) continue;
-				if (name.Contains("/"))
-				{
-					if (ReferenceEquals(go.transform.m_parent, null) && go.transform.Find(name.Substring(name.IndexOf('/') + 1)) is Transform t
-						&& go.name == name.Substring(0, name.IndexOf('/')) && t.gameObject.activeInHierarchy)
-						return t.gameObject;
-				}
-				else if (go.name == name) return go;
-			}
+				if (go.activeInHierarchy && go.name == name) return go;
 			return null;
 		}
 	}
@@ -173,14 +162,9 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject.transform; } }
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-		public bool CompareTag(string t) { return m_gameObject.tag == t; }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null) { m_gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -195,7 +179,6 @@ namespace UnityEngine
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
-		public Transform root { get { return ReferenceEquals(m_parent, null) ? this : m_parent.root; } }
 
 		/// <summary>Keeps the world position and scale, as Unity's SetParent does.</summary>
 		public void SetParent(Transform p)
@@ -229,9 +212,7 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 		public Vector3 eulerAngles { get { return m_LocalEuler; } set { m_LocalEuler = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalEuler; } set { m_LocalEuler = value; } }
 		public Quaternion rotation { get { return Quaternion.Euler(m_LocalEuler); } set { m_LocalEuler = value.eulerAngles; } }
-		public Quaternion localRotation { get { return rotation; } set { rotation = value; } }
 		public void Rotate(Vector3 axis, float angle) { m_LocalEuler += axis * angle; }
 
 		public Vector3 lossyScale
@@ -280,10 +261,9 @@ namespace UnityEngine
 
 	public class RectTransform : Transform
 	{
-		[SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
+		[SerializeField] internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
 		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
-		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-		public Rect rect { get { return new Rect(-m_SizeDelta.x / 2, -m_SizeDelta.y / 2, m_SizeDelta.x, m_SizeDelta.y); } }
+		public Rect rect { get { return new Rect { width = m_SizeDelta.x }; } }
 	}
 
 	public class Behaviour : Component
@@ -310,14 +290,11 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time); }
 		public void CancelInvoke() { Player.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Player.IsInvoking(this, methodName); }
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
 
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			return Player.StartCoroutine(this, (IEnumerator)Player.CallMethod(this, methodName, value, true));
 		}
-
-		public void StopAllCoroutines() { Player.StopCoroutines(this); }
 	}
 }

@@ -28,7 +28,6 @@ namespace StandIn
 
 		/// <summary>Every line logged through Debug, for a host or a test to read.</summary>
 		public static readonly List<string> Log = new List<string>();
-		public static bool EchoLog = Environment.GetEnvironmentVariable("STANDIN_LOG") == "1";
 
 		public static void RegisterScene(string sceneName, Action build) { s_scenes[sceneName] = build; }
 
@@ -232,11 +231,6 @@ namespace StandIn
 		internal static void CancelInvoke(MonoBehaviour target, string method)
 		{
 			s_invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return s_invokes.Exists(i => ReferenceEquals(i.target, target) && i.method == method);
 		}
 
 		static void RunInvokes()

@@ -23,8 +23,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> m_listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
-		public void RemoveAllListeners() { m_listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction a in m_listeners.ToArray()) a(); }
 	}
 }
@@ -59,10 +57,8 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] Sprite m_OverrideSprite;
-		[SerializeField] float m_FillAmount = 1f;
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Sprite overrideSprite { get { return m_OverrideSprite ?? m_Sprite; } set { m_OverrideSprite = value; } }
-		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 	}
 
 	public class Selectable : UIBehaviour
@@ -83,7 +79,6 @@ namespace UnityEngine.UI
 	public class Slider : Selectable
 	{
 		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
 		public virtual float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); } }
 	}
