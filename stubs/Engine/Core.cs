@@ -219,8 +219,9 @@ namespace UnityEngine
 	{
 		[SerializeField] float m_Duration = 1f;
 		public float duration { get { return m_Duration; } set { m_Duration = value; } }
-		public void Play(bool withChildren = true) { }
-		public void Stop(bool withChildren = true) { }
+		public bool isPlaying { get; private set; }
+		public void Play(bool withChildren = true) { isPlaying = true; }
+		public void Stop(bool withChildren = true) { isPlaying = false; }
 	}
 
 	public class Renderer : Behaviour
