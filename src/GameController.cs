@@ -776,6 +776,11 @@ public class GameController : SingletonBehaviour<GameController>
 
 		SetGameState(eGameState.INIT);
 
+		// The HUD listens by now: it shows the saved coins and keys and the run's coins.
+		Helper.Notify<CoinChangedSubject>();
+		Helper.Notify<KeyChangedSubject>();
+		Singleton<CoinsInGame>.Instance().NotifyAll();
+
 		PlaySound ( cfgSounds.SoundID.BGM_MAIN, true, 0 );
 
 		if(onRoomLoadStart != null)
