@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The store's products from Resources/products.txt (id | name key | picture | contents | price),
-/// contents written like "Coins:500".
+/// contents written like "Coins:500" or "Keys:5".
 /// </summary>
 public static class ProductData
 {
@@ -20,15 +20,15 @@ public static class ProductData
 		get { return s_rows ?? (s_rows = Helper.ReadRows("products")); }
 	}
 
+	/// <summary>
+	/// The products of the coin shop in file order: its coin section, then its key section.
+	/// </summary>
 	public static List<Product> GetCoinProducts()
 	{
 		List<Product> list = new List<Product>();
 		foreach (string[] r in Rows)
 		{
-			if (FindContents(r[0]).ContainsKey("Coins"))
-			{
-				list.Add(new Product { productId = r[0], formattedPrice = r[4] });
-			}
+			list.Add(new Product { productId = r[0], formattedPrice = r[4] });
 		}
 		return list;
 	}

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// One product panel of the shop; buying goes through the app store and, once paid, adds the
-/// product's coins.
+/// product's coins or keys.
 /// </summary>
 public class UIProductItem : MonoBehaviour
 {
@@ -21,6 +21,8 @@ public class UIProductItem : MonoBehaviour
 	public void SetProductInfo(string productId, string price)
 	{
 		m_product = new ProductData.Product { productId = productId, formattedPrice = price };
+		// The panel goes by its product id.
+		gameObject.name = productId;
 		m_nameText.text = TextHelper.Text(ProductData.FindProductName(productId));
 		m_priceText.text = price;
 	}
@@ -38,6 +40,10 @@ public class UIProductItem : MonoBehaviour
 			if (contents.ContainsKey("Coins"))
 			{
 				Helper.AddCoin(contents["Coins"]);
+			}
+			if (contents.ContainsKey("Keys"))
+			{
+				Singleton<UserData>.Instance().Keys += contents["Keys"];
 			}
 			if (onBuyProduct != null)
 			{

@@ -49,14 +49,14 @@ public class ShopTests : GameTest
 		Boot();
 		Find<UIInfo>().PlusCoin();
 		Shop shop = ShownShop();
-		Assert.Equal(new[] { "Pile of Coins", "Bag of Coins", "Chest of Coins" }, Panels(shop).Select(p => TextOf(p, "m_nameText")));
-		Assert.Equal(new[] { "$0.99", "$1.99", "$4.99" }, Panels(shop).Select(p => TextOf(p, "m_priceText")));
+		Assert.Equal(new[] { "Pile of Coins", "Bag of Coins", "Chest of Coins", "Handful of Keys", "Ring of Keys", "Box of Keys" }, Panels(shop).Select(p => TextOf(p, "m_nameText")));
+		Assert.Equal(new[] { "$0.99", "$1.99", "$4.99", "$0.99", "$1.99", "$4.99" }, Panels(shop).Select(p => TextOf(p, "m_priceText")));
 		Assert.False(shop.transform.Find("PopupGetCoin").gameObject.activeSelf);
 		float coinSection = ScrollX(shop);
 
 		Find<UIInfo>().PlusKeys();
 		shop = ShownShop();
-		Assert.Equal(3, Panels(shop).Length);
+		Assert.Equal(6, Panels(shop).Length);
 		float width = shop.GetComponentInChildren<ScrollRect>().content.rect.width;
 		Assert.Equal(width / 2, coinSection);
 		Assert.InRange(ScrollX(shop), -width / 2, coinSection - 1);
