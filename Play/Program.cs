@@ -3,7 +3,8 @@
 //   frames N                  run N frames of 1/60 s
 //   tap NAME METHOD [ARG ...] call METHOD on the components of the active object NAME, as a button's
 //                             On Click, an animation event or an engine message would
-//   show                      print the tree of active objects, with the text each Text shows
+//   show                      print the frame rate and volumes, and the tree of active objects with
+//                             the text each Text shows
 //   quit                      stop (so does the end of input)
 using System;
 using System.Collections.Generic;
@@ -41,6 +42,8 @@ static class Program
 					PrintScreen();
 					break;
 				case "show":
+					AudioSource music = GameObject.Find("Global").GetComponent<AudioSource>();
+					Console.WriteLine("frame rate " + Application.targetFrameRate + ", sound volume " + AudioListener.volume + ", music volume " + music.volume);
 					foreach (GameObject go in Player.SceneObjects())
 						if (go.activeInHierarchy && go.transform.parent == null) PrintTree(go.transform, "");
 					break;

@@ -14,6 +14,7 @@ public class Main : MonoBehaviour
 	public static bool IsBatterySaving
 	{
 		get { return PlayerPrefs.GetInt("Main.BatterySaving", 0) == 1; }
+		set { PlayerPrefs.SetInt("Main.BatterySaving", value ? 1 : 0); }
 	}
 
 	public static void SetApplicationTargetFrameRate(int fps)
@@ -39,6 +40,10 @@ public class Main : MonoBehaviour
 		global.AddComponent<MissionManager>();
 
 		new GameObject("ConfigsCenter").AddComponent<cfgDeathEffects>();
+
+		// The options that UIOptionScreen saves.
+		Global.IsMuteMusic = PlayerPrefs.GetInt("Global.IsMuteMusic", 0) == 1;
+		Global.IsMuteSound = PlayerPrefs.GetInt("Global.IsMuteSound", 0) == 1;
 
 		// The saved game loads when each store is first touched.
 		Singleton<UserData>.Instance();

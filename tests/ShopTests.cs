@@ -185,4 +185,34 @@ public class ShopTests : GameTest
 		Assert.Equal(0, Helper.GetCoin());
 		Assert.Equal("Owned: 1", ui.textOwned.text);
 	}
+
+	[Fact]
+	public void OptionSwitchesApplyAreReadBackAtStartAndAnyCloseTakesTheWholeScreen()
+	{
+		Boot();
+		UIOptionScreen options = OptionPanel<UIOptionScreen>();
+		options.ClickBtnMusic();
+		options.ClickBtnSound();
+		Assert.Equal(0, FindObject("Global").GetComponent<AudioSource>().volume);
+		Assert.Equal(0, AudioListener.volume);
+		options.Close();
+		Frames(1);
+		Assert.Null(Find<UIOptionScreen>());
+		Assert.Equal(60, Application.targetFrameRate);
+
+		OptionPanel<UIOptionScreen>().ClickBtnBatterySaving();
+		Find<UIItem>().OnDestory();
+		Frames(1);
+		Assert.Null(Find<UIOptionScreen>());
+		Assert.Equal(30, Application.targetFrameRate);
+
+		// A new start reads the options back from the saved game.
+		Global.IsMuteMusic = Global.IsMuteSound = false;
+		Boot();
+		Assert.Equal(0, FindObject("Global").GetComponent<AudioSource>().volume);
+		Assert.Equal(0, AudioListener.volume);
+		options = OptionPanel<UIOptionScreen>();
+		Assert.Equal(new[] { "Music: Off", "Sound: Off", "Battery saving: On" }, new[] { "BtnMusic", "BtnSound", "BtnBatterySaving" }.Select(b => TextOf(options.transform.Find(b), "Label")));
+		Assert.NotNull(Find<UIItem>());
+	}
 }
