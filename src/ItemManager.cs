@@ -20,28 +20,32 @@ public class ItemManager
 
 	public ItemManager()
 	{
-		int equipped = PlayerPrefs.GetInt(KEY + "Equipped", -1);
 		foreach (string[] f in Helper.ReadRows("items"))
 		{
-			int type = int.Parse(f[0]);
-			m_items[type] = new Item { name = f[1], desc = f[2],
-				isOwned = PlayerPrefs.GetInt(KEY + "Owned" + type, 0) == 1, isEquipped = type == equipped };
+			m_items[int.Parse(f[0])] = new Item { name = f[1], desc = f[2] };
 		}
 	}
 
+	/// <summary>
+	/// The item with its state read from the saved game, so a wiped game shows at once.
+	/// </summary>
 	public Item GetItemInfo(int type)
 	{
 		Item item;
-		m_items.TryGetValue(type, out item);
+		if (m_items.TryGetValue(type, out item))
+		{
+			item.isOwned = PlayerPrefs.GetInt(KEY + "Owned" + type, 0) == 1;
+			item.isEquipped = PlayerPrefs.GetInt(KEY + "Equipped", -1) == type;
+		}
 		return item;
 	}
 
 	public int GetUnlockedItemNum()
 	{
 		int n = 0;
-		foreach (Item item in m_items.Values)
+		foreach (int type in m_items.Keys)
 		{
-			if (item.isOwned)
+			if (GetItemInfo(type).isOwned)
 			{
 				++n;
 			}
@@ -56,7 +60,6 @@ public class ItemManager
 
 	public void UnlockItem(int type)
 	{
-		GetItemInfo(type).isOwned = true;
 		PlayerPrefs.SetInt(KEY + "Owned" + type, 1);
 		PlayerPrefs.Save();
 	}
@@ -69,10 +72,6 @@ public class ItemManager
 		if (!GetItemInfo(type).isOwned)
 		{
 			return;
-		}
-		foreach (KeyValuePair<int, Item> p in m_items)
-		{
-			p.Value.isEquipped = p.Key == type;
 		}
 		PlayerPrefs.SetInt(KEY + "Equipped", type);
 		PlayerPrefs.Save();

@@ -22,16 +22,20 @@ public class PowerupManager
 	{
 		foreach (string[] f in Helper.ReadRows("powerups"))
 		{
-			int type = int.Parse(f[0]);
-			m_powerups[type] = new Powerup { _Name = f[1], _Desc = f[2], _Price = int.Parse(f[3]),
-				_NumOwned = PlayerPrefs.GetInt(KEY + type, 0) };
+			m_powerups[int.Parse(f[0])] = new Powerup { _Name = f[1], _Desc = f[2], _Price = int.Parse(f[3]) };
 		}
 	}
 
+	/// <summary>
+	/// The power-up with the number owned read from the saved game, so a wiped game shows at once.
+	/// </summary>
 	public Powerup GetItemInfo(int type)
 	{
 		Powerup p;
-		m_powerups.TryGetValue(type, out p);
+		if (m_powerups.TryGetValue(type, out p))
+		{
+			p._NumOwned = PlayerPrefs.GetInt(KEY + type, 0);
+		}
 		return p;
 	}
 

@@ -215,4 +215,24 @@ public class ShopTests : GameTest
 		Assert.Equal(new[] { "Music: Off", "Sound: Off", "Battery saving: On" }, new[] { "BtnMusic", "BtnSound", "BtnBatterySaving" }.Select(b => TextOf(options.transform.Find(b), "Label")));
 		Assert.NotNull(Find<UIItem>());
 	}
+
+	[Fact]
+	public void ResetLeavesNoItemOrPowerupOwned()
+	{
+		Boot();
+		UIPowerup powerups = OptionPanel<UIPowerup>();
+		powerups.SelectItem(Button<BtnPowerup>("Powerup1"));
+		powerups.BtnPurchaseOnClick();
+		Find<UIItem>().SelectItem(Button<BtnItem>("Item1"));
+		Find<UIItem>().UnlockItem();
+		Find<UIOptionScreen>().Close();
+		Frames(1);
+
+		Find<UIMain>().ClickBtnReset();
+		Boot();
+		powerups = OptionPanel<UIPowerup>();
+		powerups.SelectItem(Button<BtnPowerup>("Powerup1"));
+		Assert.Equal("Owned: 0", powerups.textOwned.text);
+		Assert.Equal("Items Unlocked: 0/3", Find<UIItem>().textUnlockItems.text);
+	}
 }
