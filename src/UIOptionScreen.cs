@@ -14,7 +14,6 @@ public class UIOptionScreen : MonoBehaviour
 
 	void Start ()
 	{
-		PlayerPrefs.Save ();
 		RefreshInfo ();
 	}
 
@@ -33,6 +32,7 @@ public class UIOptionScreen : MonoBehaviour
 		Global.IsMuteSound = !Global.IsMuteSound;
 		PlayerPrefs.SetInt ("Global.IsMuteSound", Global.IsMuteSound ? 1 : 0);
 		AudioListener.volume = Global.IsMuteSound ? 0 : 1;
+		PlayerPrefs.Save ();
 		RefreshInfo ();
 	}
 
