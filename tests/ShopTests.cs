@@ -49,14 +49,14 @@ public class ShopTests : GameTest
 		Boot();
 		Find<UIInfo>().PlusCoin();
 		Shop shop = ShownShop();
-		Assert.Equal(new[] { "Pile of Coins", "Bag of Coins", "Chest of Coins" }, Panels(shop).Select(p => TextOf(p, "m_nameText")));
-		Assert.Equal(new[] { "$0.99", "$1.99", "$4.99" }, Panels(shop).Select(p => TextOf(p, "m_priceText")));
+		Assert.Equal(new[] { "Pile of Coins", "Bag of Coins", "Chest of Coins", "Handful of Keys", "Ring of Keys", "Box of Keys" }, Panels(shop).Select(p => TextOf(p, "m_nameText")));
+		Assert.Equal(new[] { "$0.99", "$1.99", "$4.99", "$0.99", "$1.99", "$4.99" }, Panels(shop).Select(p => TextOf(p, "m_priceText")));
 		Assert.False(shop.transform.Find("PopupGetCoin").gameObject.activeSelf);
 		float coinSection = ScrollX(shop);
 
 		Find<UIInfo>().PlusKeys();
 		shop = ShownShop();
-		Assert.Equal(3, Panels(shop).Length);
+		Assert.Equal(6, Panels(shop).Length);
 		float width = shop.GetComponentInChildren<ScrollRect>().content.rect.width;
 		Assert.Equal(width / 2, coinSection);
 		Assert.InRange(ScrollX(shop), -width / 2, coinSection - 1);
@@ -184,5 +184,55 @@ public class ShopTests : GameTest
 		ui.BtnPurchaseOnClick();
 		Assert.Equal(0, Helper.GetCoin());
 		Assert.Equal("Owned: 1", ui.textOwned.text);
+	}
+
+	[Fact]
+	public void OptionSwitchesApplyAreReadBackAtStartAndAnyCloseTakesTheWholeScreen()
+	{
+		Boot();
+		UIOptionScreen options = OptionPanel<UIOptionScreen>();
+		options.ClickBtnMusic();
+		options.ClickBtnSound();
+		Assert.Equal(0, FindObject("Global").GetComponent<AudioSource>().volume);
+		Assert.Equal(0, AudioListener.volume);
+		options.Close();
+		Frames(1);
+		Assert.Null(Find<UIOptionScreen>());
+		Assert.Equal(60, Application.targetFrameRate);
+
+		OptionPanel<UIOptionScreen>().ClickBtnBatterySaving();
+		Find<UIItem>().OnDestory();
+		Frames(1);
+		Assert.Null(Find<UIOptionScreen>());
+		Assert.Equal(30, Application.targetFrameRate);
+
+		// A new start reads the options back from the saved game.
+		Global.IsMuteMusic = Global.IsMuteSound = false;
+		Boot();
+		Assert.Equal(0, FindObject("Global").GetComponent<AudioSource>().volume);
+		Assert.Equal(0, AudioListener.volume);
+		options = OptionPanel<UIOptionScreen>();
+		Assert.Equal(new[] { "Music: Off", "Sound: Off", "Battery saving: On" }, new[] { "BtnMusic", "BtnSound", "BtnBatterySaving" }.Select(b => TextOf(options.transform.Find(b), "Label")));
+		Assert.NotNull(Find<UIItem>());
+	}
+
+	[Fact]
+	public void ResetLeavesNoItemOrPowerupOwned()
+	{
+		Boot();
+		UIPowerup powerups = OptionPanel<UIPowerup>();
+		powerups.SelectItem(Button<BtnPowerup>("Powerup1"));
+		powerups.BtnPurchaseOnClick();
+		Find<UIItem>().SelectItem(Button<BtnItem>("Item1"));
+		Find<UIItem>().UnlockItem();
+		Find<UIOptionScreen>().Close();
+		Frames(1);
+
+		Find<UIMain>().ClickBtnReset();
+		Boot();
+		powerups = OptionPanel<UIPowerup>();
+		powerups.SelectItem(Button<BtnPowerup>("Powerup1"));
+		Assert.Equal("Owned: 0", powerups.textOwned.text);
+		Assert.Equal("Items Unlocked: 0/3", Find<UIItem>().textUnlockItems.text);
 	}
 }
