@@ -1,6 +1,7 @@
 // Stand-in for the rest of the Unity engine API the scripts call: time, screen, logging, saved
 // prefs, resources, scenes, camera, audio, animation, particles, renderers, colliders, 2D bodies,
-// yield instructions and the inspector attributes. Plain C#; nothing is drawn or heard.
+// the player's press, yield instructions and the inspector attributes. Plain C#; nothing is drawn or
+// heard.
 using System;
 using System.Collections.Generic;
 using StandIn;
@@ -245,17 +246,40 @@ namespace UnityEngine
 	public class Collider : Behaviour { }
 	public class BoxCollider : Collider { }
 	public class Collider2D : Behaviour { }
-	public class BoxCollider2D : Collider2D { }
+
+	/// <summary>A box of m_Size around m_Offset from its object, scaled with it (Unity's defaults: 1 by 1, no offset).</summary>
+	public class BoxCollider2D : Collider2D
+	{
+		[SerializeField] Vector2 m_Size = new Vector2(1f, 1f);
+		[SerializeField] Vector2 m_Offset;
+		internal Vector2 min { get { return Corner(-0.5f); } }
+		internal Vector2 max { get { return Corner(0.5f); } }
+
+		Vector2 Corner(float side)
+		{
+			Vector3 p = transform.position, s = transform.lossyScale;
+			return new Vector2(p.x + (m_Offset.x + m_Size.x * side) * Math.Abs(s.x), p.y + (m_Offset.y + m_Size.y * side) * Math.Abs(s.y));
+		}
+	}
+
+	/// <summary>The player's press, set by the host (StandIn.Player.Pressed): the mouse's left button, or one touch, which Unity reports as button 0.</summary>
+	public static class Input
+	{
+		public static bool GetMouseButton(int button) { return button == 0 && Player.Pressed; }
+	}
 
 	public enum ForceMode2D { Force }
 	public enum RigidbodyInterpolation2D { None, Interpolate }
 
-	/// <summary>Its velocity moves the object each frame (scaled time); no gravity, no collisions.</summary>
+	/// <summary>Its velocity moves the object each frame (scaled time). Unless kinematic, gravity (the
+	/// engine's default, 9.81 down, times gravityScale) pulls it, and falling it stops on the top of a
+	/// collider beneath it (StandIn.Player.Physics); no other collisions.</summary>
 	public sealed class Rigidbody2D : Component
 	{
 		[SerializeField] float m_Mass = 1f;
 		public Vector2 velocity;
 		public bool isKinematic;
+		public float gravityScale = 1f;
 		public RigidbodyInterpolation2D interpolation;
 		public float mass { get { return m_Mass; } set { m_Mass = value; } }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player loop: it keeps the scene's objects, sends the messages Unity sends
 // (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), runs Invoke and coroutines on
-// scaled time, destroys objects at the end of the frame, and loads scenes by name. A host (the Play
-// program or a test) calls Player.Frame to run one frame.
+// scaled time, moves 2D bodies, destroys objects at the end of the frame, and loads scenes by name.
+// A host (the Play program or a test) calls Player.Frame to run one frame and sets the player's press.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,6 +25,9 @@ namespace StandIn
 		static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 		static string s_pendingScene;
 		static bool s_inFrame;
+
+		/// <summary>The player's press (the mouse or one touch) held or not, as Input reports it; set by the host.</summary>
+		public static bool Pressed;
 
 		/// <summary>Every line logged through Debug, for a host or a test to read.</summary>
 		public static readonly List<string> Log = new List<string>();
@@ -67,6 +70,7 @@ namespace StandIn
 			s_destroyQueue.Clear();
 			s_delayed.Clear();
 			s_pendingScene = null;
+			Pressed = false;
 		}
 
 		/// <summary>Runs one frame of the given length in real seconds.</summary>
@@ -107,13 +111,35 @@ namespace StandIn
 			return list;
 		}
 
+		/// <summary>Moves each body by its velocity, after gravity for one not kinematic. Such a body, falling
+		/// with its box collider on, stops on the top of a box beneath it (one without a body) that its
+		/// box reaches: a top between the box's bottom after the move and its centre before it.</summary>
 		static void Physics()
 		{
+			var bodies = new List<Rigidbody2D>();
+			var ground = new List<BoxCollider2D>();
 			foreach (GameObject go in s_objects.ToArray())
 			{
 				if (!go.activeInHierarchy) continue;
 				Rigidbody2D rb = go.GetComponent<Rigidbody2D>();
-				if (rb != null) go.transform.position += (Vector3)(rb.velocity * Time.deltaTime);
+				if (rb != null) bodies.Add(rb);
+				else if (go.GetComponent<BoxCollider2D>() is BoxCollider2D box && box.enabled) ground.Add(box);
+			}
+			foreach (Rigidbody2D rb in bodies)
+			{
+				BoxCollider2D box = rb.isKinematic ? null : rb.GetComponent<BoxCollider2D>();
+				if (!rb.isKinematic) rb.velocity.y -= 9.81f * rb.gravityScale * Time.deltaTime;
+				float centre = box != null ? (box.min.y + box.max.y) / 2f : 0f;
+				rb.transform.position += (Vector3)(rb.velocity * Time.deltaTime);
+				if (box == null || !box.enabled || rb.velocity.y >= 0f) continue;
+				foreach (BoxCollider2D g in ground)
+				{
+					float top = g.max.y;
+					if (top < box.min.y || top > centre || g.max.x < box.min.x || g.min.x > box.max.x) continue;
+					rb.transform.position += Vector3.up * (top - box.min.y);
+					rb.velocity.y = 0f;
+					break;
+				}
 			}
 		}
 
