@@ -3,6 +3,7 @@
 //   frames N                  run N frames of 1/60 s
 //   tap NAME METHOD [ARG ...] call METHOD on the components of the active object NAME, as a button's
 //                             On Click, an animation event or an engine message would
+//   hold N                    press (the mouse or one touch) for N frames, then let go (one more frame)
 //   show                      print the tree of active objects, with the text each Text shows
 //   quit                      stop (so does the end of input)
 using System;
@@ -34,6 +35,13 @@ static class Program
 				case "frames":
 					int n = words.Length > 1 ? int.Parse(words[1]) : 1;
 					for (int i = 0; i < n; i++) Player.Frame(1f / 60f);
+					PrintScreen();
+					break;
+				case "hold":
+					Player.Pressed = true;
+					for (int i = words.Length > 1 ? int.Parse(words[1]) : 1; i > 0; i--) Player.Frame(1f / 60f);
+					Player.Pressed = false;
+					Player.Frame(1f / 60f);
 					PrintScreen();
 					break;
 				case "tap":

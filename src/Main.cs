@@ -37,6 +37,7 @@ public class Main : MonoBehaviour
 		GameObject global = new GameObject("Global");
 		global.AddComponent<AudioSource>();
 		global.AddComponent<MissionManager>();
+		global.AddComponent<JumpControl>();
 
 		new GameObject("ConfigsCenter").AddComponent<cfgDeathEffects>();
 
