@@ -414,6 +414,8 @@ public class GameController : SingletonBehaviour<GameController>
 		else if (m_currentGameState == eGameState.REVIVE_FOR_NORMAL_FINISHED)
 		{
 			m_currentGameState = eGameState.PLAYING;
+			// The distance baseline follows the revive or rewind, so the way back is not scored.
+			m_lastCharacterPositionX = m_character.transform.position.x;
 
 			// open the plier
 			if(m_reviveFloor)
@@ -472,8 +474,6 @@ public class GameController : SingletonBehaviour<GameController>
 			{
 				SetCharacterHeadToPosition(m_character, m_reviveFloor.GetCharacterPosition());
 			}
-			// The distance baseline follows the rewind, so the way back is not scored on resume.
-			m_lastCharacterPositionX = m_character.transform.position.x;
 		}
 		else if (m_currentGameState == eGameState.REVIVE_FOR_SKILL)
 		{
