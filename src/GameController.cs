@@ -810,6 +810,7 @@ public class GameController : SingletonBehaviour<GameController>
 	public void PlayAgain()
 	{
 		this.CancelInvoke("SyncEnterActionZone");
+		StopAllCoroutines();
 
 		if(m_character)
 		{

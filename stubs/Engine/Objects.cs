@@ -291,6 +291,7 @@ namespace UnityEngine
 		public void CancelInvoke() { Player.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
+		public void StopAllCoroutines() { Player.StopCoroutines(this); }
 
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
