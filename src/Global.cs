@@ -4,6 +4,7 @@
 public static class Global
 {
 	public const int CHARACTER_GACHA_COST = 100;
+	public const int REVIVE_COST = 100;
 	public static int FreeWakeupRemain = 3;
 	public static bool IsMuteMusic = false;
 	public static bool IsMuteSound = false;

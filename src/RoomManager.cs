@@ -109,6 +109,8 @@ public class RoomManager
 			info.Action = f[10];
 			info.TutorialMessageKey = f[11];
 			info.TeachAniName = f[12];
+			// Only the init rooms teach; the others count as passed.
+			info.IsPassed = !info.IsInitRoom;
 
 			// saved: unlocked,level,coin level,passed,revived
 			string saved = readSaved ? PlayerPrefs.GetString(KEY + info.m_index, "") : "";

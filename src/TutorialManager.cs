@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// The tutorial's steps, each finished flag saved in PlayerPrefs ("TutorialManager.STEP").
-/// The static flags read their step on the live instance; the tutorial is over when every
-/// step is finished.
+/// Only the comic, the first minion and the first rooms are taught in the project; the other
+/// steps' lessons are not, so those steps count as finished. The static flags read their step on
+/// the live instance; the tutorial is over once the comic is seen and the first rooms are passed.
 /// </summary>
 public class TutorialManager : SingletonBehaviour<TutorialManager>
 {
@@ -38,7 +39,8 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 
 	public bool IsTutorialFinished(eEventSequence step)
 	{
-		return PlayerPrefs.GetInt(Key(step), 0) == 1;
+		bool taught = step == eEventSequence.COMIC_STRIP || step == eEventSequence.MAKE_A_MINION || step == eEventSequence.INIT_ROOMS_PAUSED;
+		return !taught || PlayerPrefs.GetInt(Key(step), 0) == 1;
 	}
 
 	public void SetTutorialFinished(eEventSequence step, bool finished)
@@ -47,17 +49,10 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 		PlayerPrefs.Save();
 	}
 
-	/// <summary>True while any step is unfinished.</summary>
+	/// <summary>True until the comic has been seen and the first (init) rooms are passed.</summary>
 	public bool IsActive()
 	{
-		foreach (eEventSequence step in System.Enum.GetValues(typeof(eEventSequence)))
-		{
-			if (!IsTutorialFinished(step))
-			{
-				return true;
-			}
-		}
-		return false;
+		return !IsTutorialFinished(eEventSequence.COMIC_STRIP) || !Singleton<RoomManager>.Instance().IsPausedInitRooms();
 	}
 
 	private static bool Finished(eEventSequence step)

@@ -80,7 +80,6 @@ public class CameraTutorialTests : GameTest
 	[Fact]
 	public void SpikeDeathSlowsTimeThenRestoresItAndZooms()
 	{
-		FinishTutorial();
 		Boot();
 		StartRun();
 		Frames(60);
@@ -107,7 +106,6 @@ public class CameraTutorialTests : GameTest
 	[Fact]
 	public void SlowMotionStartsAfterItsDelayAndLastsItsLengthInRealTime()
 	{
-		FinishTutorial();
 		Boot();
 		StartRun();
 		Frames(60);
@@ -166,17 +164,26 @@ public class CameraTutorialTests : GameTest
 		Assert.False(PauseShows());
 	}
 
-	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void PauseButtonShowsInARunOnlyOnceTheRegularStepsEnd(bool allSteps)
+	/// <summary>
+	/// Without a rewind the tutorial ends once its first rooms are passed: missions count, a death
+	/// ends the run, and the next run shows the pause button.
+	/// </summary>
+	[Fact]
+	public void TheTutorialEndsOnceItsFirstRoomsArePassed()
 	{
-		FinishTutorial();
-		if (!allSteps) PlayerPrefs.SetInt("TutorialManager." + TutorialManager.eEventSequence.INIT_ROOMS_PAUSED, 0);
-		Boot();
+		BootNewPlayer();
 		StartRun();
-		Frames(10);
-		Assert.Equal(allSteps, PauseShows());
+		Assert.True(RunUntil(() => Singleton<RoomManager>.Instance().IsPausedInitRooms(), 3000), "the first rooms were not passed" + Errors());
+		Assert.False(SingletonBehaviour<TutorialManager>.Instance().IsActive());
+		Assert.True(RunUntil(() => MissionManager.GetCounter(0).Count > 0, 1200), "no mission counted" + Errors());
+		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
+		Assert.True(RunUntil(() => Find<UIReviveScreen>() != null, 600), "the run did not end" + Errors());
+
+		Game.PlayAgain();
+		Assert.True(RunUntil(() => Find<UIMain>() != null && Game.GetCharacter() != null), Errors());
+		Singleton<CharacterManager>.Instance().GetCharacterInfo(Game.GetCharacter().GetCharacterID()).ClearColdDown();
+		StartRun();
+		Assert.True(PauseShows());
 	}
 
 	/// <summary>

@@ -99,7 +99,6 @@ public class CharacterTests : GameTest
 	[Fact]
 	public void ReviveSkillOnceARunThenNormalAndReaperRevives()
 	{
-		FinishTutorial();
 		Choose(120);
 		Boot();
 		StartRun();

@@ -148,12 +148,15 @@ public class GachaTests : GameTest
 	/// <summary>A run past the tutorial rooms (all passed), ended by a death; waits for the score's tally.</summary>
 	static int RunAndDie(int frames)
 	{
-		foreach (RoomManager.RoomInfo r in Singleton<RoomManager>.Instance().GetRoomList()) r.IsPassed = true;
+		FinishTutorial();
 		foreach (CharacterManager.CharacterInfo c in Chars.GetCharacterList()) c.ClearColdDown();
 		StartRun();
 		Frames(frames);
 		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
-		Assert.True(RunUntil(() => Find<UIGameOver>() != null, 600), "game over did not show" + Errors());
+		Assert.True(RunUntil(() => Find<UIReviveScreen>() != null, 600), "no revive screen" + Errors());
+		Find<UIReviveScreen>().ClickBtnNo();
+		if (Find<UIMissionRewardsScreen>() != null) Find<UIMissionRewardsScreen>().OnClickBtnNext();
+		Assert.True(RunUntil(() => Find<UIGameOver>() != null, 60), "game over did not show" + Errors());
 		int score = Game.GetDistance();
 		Assert.True(score > 1);
 		Frames(300);
@@ -195,7 +198,7 @@ public class GachaTests : GameTest
 		Transform popup = Find<UIGameOver>().transform.Find("PopupGachaRoom");
 		Assert.True(popup.gameObject.activeSelf);
 		Assert.Equal(unlocked + 1, rooms.GetUnlockedCount());
-		RoomManager.RoomInfo won = rooms.GetRoomList().Single(r => r.m_isUnlocked && (r.m_index == 4 || r.m_index == 5));
+		RoomManager.RoomInfo won = rooms.GetRoomList().Single(r => r.m_isUnlocked && (r.m_index == 4 || r.m_index == 5 || r.m_index == 8));
 		UIPopupGachaRoom view = popup.GetComponent<UIPopupGachaRoom>();
 		Assert.Equal(won.m_name, view.NameText);
 		Assert.Equal(won.m_originStory, view.StoryText);
@@ -208,6 +211,59 @@ public class GachaTests : GameTest
 		foreach (CharacterManager.CharacterInfo c in Chars.GetCharacterList()) c.ClearColdDown();
 		StartRun();
 		Assert.True(RunUntil(() => Game.GetActiveRoom().GetRoomID() == won.m_index, 600), "the next run did not start in the won room");
+	}
+
+	[Fact]
+	public void ThreeFullBarsWinThreeRooms()
+	{
+		Boot();
+		RoomManager rooms = Singleton<RoomManager>.Instance();
+		int unlocked = rooms.GetUnlockedCount();
+		for (int i = 0; i < 3; i++)
+		{
+			PlayerPrefs.SetFloat(HISTORY, rooms.GetScoreUnlockNextRoom() - 2);
+			RunAndDie(300);
+			Assert.True(Find<UIGameOver>().transform.Find("PopupGachaRoom").gameObject.activeSelf, "bar " + i + " won nothing");
+			Find<ScoreToUnlockRoom>().PlayWithGachaRoom();
+			Assert.True(RunUntil(() => Find<UIMain>() != null && Find<UIGameOver>() == null), Errors());
+		}
+		Assert.Equal(unlocked + 3, rooms.GetUnlockedCount());
+	}
+
+	/// <summary>
+	/// At game over the revive screen refuses an ad (none loaded) and too few coins; a revive for
+	/// coins goes on from the revive point without scoring the move back, once a run.
+	/// </summary>
+	[Fact]
+	public void TheReviveScreenRevivesForCoinsOnceARun()
+	{
+		FinishTutorial();
+		Boot();
+		StartRun();
+		Frames(300);
+		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
+		Assert.True(RunUntil(() => Find<UIReviveScreen>() != null, 600), "no revive screen" + Errors());
+		UIReviveScreen screen = Find<UIReviveScreen>();
+		int score = Game.GetDistance();
+		Helper.AddCoin(Global.REVIVE_COST - 1 - Helper.GetCoin());
+		screen.ClickBtnReviveAD();
+		screen.ClickBtnReviveCoin();
+		Frames(2);
+		Assert.Equal(Global.REVIVE_COST - 1, Helper.GetCoin());
+		Assert.Equal(GameController.eGameState.GAMEOVER, Game.GetCurrentGameState());
+
+		Helper.AddCoin(1);
+		screen.ClickBtnReviveCoin();
+		Assert.True(RunUntil(() => Game.GetCurrentGameState() == GameController.eGameState.PLAYING, 60), Errors());
+		Frames(1);
+		Assert.Equal(0, Helper.GetCoin());
+		Assert.Null(Find<UIReviveScreen>());
+		Assert.Equal(score, Game.GetDistance());
+
+		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
+		Assert.True(RunUntil(() => Game.GetCurrentGameState() == GameController.eGameState.GAMEOVER, 600), Errors());
+		Frames(1);
+		Assert.Null(Find<UIReviveScreen>());
 	}
 
 	[Fact]

@@ -53,17 +53,23 @@ public abstract class GameTest
 		return s_initial;
 	}
 
-	/// <summary>Marks tutorial steps finished in the saved game (all of them when none are given).</summary>
-	protected static void FinishTutorial(params TutorialManager.eEventSequence[] steps)
+	/// <summary>Marks the comic seen in the saved game.</summary>
+	protected static void PastComic()
 	{
-		if (steps.Length == 0) steps = (TutorialManager.eEventSequence[])Enum.GetValues(typeof(TutorialManager.eEventSequence));
-		foreach (var step in steps) PlayerPrefs.SetInt("TutorialManager." + step, 1);
+		PlayerPrefs.SetInt("TutorialManager." + TutorialManager.eEventSequence.COMIC_STRIP, 1);
+	}
+
+	/// <summary>An old player: the first minion made and the tutorial's first rooms passed (Boot sees the comic).</summary>
+	protected static void FinishTutorial()
+	{
+		PlayerPrefs.SetInt("TutorialManager." + TutorialManager.eEventSequence.MAKE_A_MINION, 1);
+		foreach (RoomManager.RoomInfo room in Singleton<RoomManager>.Instance().GetRoomList()) room.IsPassed = true;
 	}
 
 	/// <summary>Loads the Main scene; past the comic, runs frames until the main room's HUD shows.</summary>
 	protected static void Boot(bool pastComic = true)
 	{
-		if (pastComic) FinishTutorial(TutorialManager.eEventSequence.COMIC_STRIP);
+		if (pastComic) PastComic();
 		SceneManager.LoadScene("Main");
 		if (pastComic) Assert.True(RunUntil(() => Find<UIIntroScreen>() == null && Find<UIMain>() != null), "the main room did not show" + Errors());
 	}

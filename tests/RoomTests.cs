@@ -34,7 +34,6 @@ public class RoomTests : GameTest
 	[Fact]
 	public void MainRoomShowsACapsuleForEachCharacterAndTheSelectedOneOnStage()
 	{
-		FinishTutorial();
 		Chars.GetCharacterInfo(110).StartColdDown();
 		Chars.Unlock(141);
 		while (Chars.GetCharacterInfo(141).IsUpgradeable()) Chars.GetCharacterInfo(141).Upgrade();
@@ -59,7 +58,6 @@ public class RoomTests : GameTest
 	[Fact]
 	public void PlayRunsThroughRoomsThatFollowOneAnother()
 	{
-		FinishTutorial();
 		Boot();
 		StartRun();
 		Room previous = Loader.GetMainRoom();
@@ -89,7 +87,6 @@ public class RoomTests : GameTest
 	[Fact]
 	public void ARestingCharacterIsWokenUpForFree()
 	{
-		FinishTutorial();
 		Boot();
 		CharacterManager.CharacterInfo info = Loader.GetMainRoom().CurrentCharacterInfo;
 		info.StartColdDown();
@@ -111,7 +108,6 @@ public class RoomTests : GameTest
 	[Fact]
 	public void WithoutFreeWakeUpsAnAdWakesTheCharacterElseNothing()
 	{
-		FinishTutorial();
 		Boot();
 		CharacterManager.CharacterInfo info = Loader.GetMainRoom().CurrentCharacterInfo;
 		info.StartColdDown();
@@ -134,7 +130,6 @@ public class RoomTests : GameTest
 	[Fact]
 	public void TheRoomGalleryPicksTheRoomTheNextRunStartsIn()
 	{
-		FinishTutorial();
 		Boot();
 		UIMain ui = Find<UIMain>();
 		ui.ClickBtnRoomGallery();
@@ -167,7 +162,6 @@ public class RoomTests : GameTest
 	[Fact]
 	public void ResetWipesProgressAndLoadsTheMainSceneAgain()
 	{
-		FinishTutorial();
 		Boot();
 		Rooms.Unlock(4);
 		Rooms.GetRoomInfo(1).IsPassed = true;

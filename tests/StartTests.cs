@@ -20,7 +20,7 @@ public class StartTests : GameTest
 	static void StartWatchingLoads()
 	{
 		s_roomsLoaded = s_charactersLoaded = false;
-		FinishTutorial(TutorialManager.eEventSequence.COMIC_STRIP);
+		PastComic();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
 		SubjectManager subjects = SingletonBehaviour<SubjectManager>.Instance();
 		subjects.GetSubject<LoadingCompletedSubject>().OnNotify += () => s_roomsLoaded = true;
@@ -42,7 +42,7 @@ public class StartTests : GameTest
 		}
 		Assert.Null(Find<UIIntroScreen>());
 		Assert.True(s_roomsLoaded && s_charactersLoaded);
-		Assert.Contains("Loading...15%", percents);
+		Assert.Contains("Loading...13%", percents);
 		Assert.NotNull(Find<UIMain>());
 		Assert.Null(Find<UILoading>());
 	}
