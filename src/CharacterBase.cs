@@ -91,8 +91,9 @@ public class CharacterBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Running drives the body to the right each frame (unless held for a room load); select-out
-	/// runs off to the left; revive waits until play goes on, then runs; the other states stand.
+	/// Running drives the body to the right each frame (unless held for a room load or a common
+	/// pause); select-out runs off to the left; revive waits until play goes on, then runs; the
+	/// other states stand.
 	/// </summary>
 	void Update()
 	{
@@ -101,7 +102,9 @@ public class CharacterBase : MonoBehaviour
 		{
 			if (!pauseToLoadingRoom && rb != null)
 			{
-				rb.velocity = new Vector2(m_runSpeed, rb.velocity.y);
+				// A common pause (the scientist's message) holds the runner until its tap.
+				bool held = SingletonBehaviour<GameController>.Instance().GetGameState() == GameController.eGameState.COMMON_PAUSE;
+				rb.velocity = new Vector2(held ? 0f : m_runSpeed, rb.velocity.y);
 			}
 		}
 		else if (m_state == eCharacterState.STATE_SELECTOUT)
