@@ -22,10 +22,7 @@ public class CharStage : MonoBehaviour
 
 	void OnDestroy()
 	{
-		if (m_gameController != null)
-		{
-			m_gameController.OnLoadCharacterInMainRoom -= OnCharacterLoaded;
-		}
+		m_gameController.OnLoadCharacterInMainRoom -= OnCharacterLoaded;
 	}
 
 	private MainRoom Home

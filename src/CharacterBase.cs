@@ -50,15 +50,8 @@ public class CharacterBase : MonoBehaviour
 	{
 		m_id = id;
 		CharacterManager.CharacterInfo info = Singleton<CharacterManager>.Instance().GetCharacterInfo(id);
-		if (info != null)
-		{
-			name = info.m_prefabName;
-		}
-		TransformSkins skins = GetComponent<TransformSkins>();
-		if (info != null && skins != null)
-		{
-			skins.ReplaceSkin(info.SelectedSkinIndex);
-		}
+		name = info.m_prefabName;
+		GetComponent<TransformSkins>().ReplaceSkin(info.SelectedSkinIndex);
 	}
 
 	public void SetState(eCharacterState state)
@@ -171,8 +164,7 @@ public class CharacterBase : MonoBehaviour
 
 	public string GetCharName()
 	{
-		CharacterManager.CharacterInfo info = Singleton<CharacterManager>.Instance().GetCharacterInfo(m_id);
-		return info != null ? info.GetCharName() : name;
+		return Singleton<CharacterManager>.Instance().GetCharacterInfo(m_id).GetCharName();
 	}
 
 	/// <summary>
@@ -190,11 +182,7 @@ public class CharacterBase : MonoBehaviour
 		m_state = eCharacterState.STATE_DEAD;
 		ResetVelocity();
 
-		CharacterManager.CharacterInfo info = Singleton<CharacterManager>.Instance().GetCharacterInfo(m_id);
-		if (info != null)
-		{
-			info.StartColdDown();
-		}
+		Singleton<CharacterManager>.Instance().GetCharacterInfo(m_id).StartColdDown();
 
 		SkillRevive revive = GetComponent<SkillRevive>();
 		m_deathTakenBySkill = revive != null && revive.TakeDeath();

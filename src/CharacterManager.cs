@@ -331,7 +331,7 @@ public class CharacterManager
 	public bool Unlock(int id)
 	{
 		CharacterInfo info = GetCharacterInfo(id);
-		if (info == null || info.m_isUnlocked)
+		if (info.m_isUnlocked)
 		{
 			return false;
 		}
@@ -342,8 +342,7 @@ public class CharacterManager
 
 	public int GetSkillLevel(int id)
 	{
-		CharacterInfo info = GetCharacterInfo(id);
-		return info != null ? info.level : 0;
+		return GetCharacterInfo(id).level;
 	}
 
 	public void Reset()

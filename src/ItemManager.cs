@@ -65,14 +65,10 @@ public class ItemManager
 	}
 
 	/// <summary>
-	/// Equips an owned item; the one equipped before is unequipped.
+	/// Equips the item; the one equipped before is unequipped.
 	/// </summary>
 	public void SetEquipItem(int type)
 	{
-		if (!GetItemInfo(type).isOwned)
-		{
-			return;
-		}
 		PlayerPrefs.SetInt(KEY + "Equipped", type);
 		PlayerPrefs.Save();
 	}

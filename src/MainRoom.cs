@@ -41,10 +41,9 @@ public class MainRoom : Room
 	/// <summary>Back from a run: goes on to the room gallery when that was asked for.</summary>
 	public void OnBackToRoom()
 	{
-		UIMain ui = SingletonBehaviour<UIManager>.Instance().MainUI();
-		if (isGoingToRoomGallery && ui != null)
+		if (isGoingToRoomGallery)
 		{
-			ui.ShowRoomGallery();
+			SingletonBehaviour<UIManager>.Instance().MainUI().ShowRoomGallery();
 		}
 	}
 
@@ -83,11 +82,7 @@ public class MainRoom : Room
 
 	private void WakeUp()
 	{
-		CharacterManager.CharacterInfo info = CurrentCharacterInfo;
-		if (info != null)
-		{
-			info.ClearColdDown();
-		}
+		CurrentCharacterInfo.ClearColdDown();
 		m_charsScroll.m_charStage.RefreshStageTube();
 	}
 
@@ -102,11 +97,7 @@ public class MainRoom : Room
 		m_galleryIndex = Mathf.Max(0, m_gallery.IndexOf(roomID < 0 ? gachaedRoomInfo : manager.GetRoomInfo(roomID)));
 		ShowGalleryRoom();
 
-		CameraMove mover = GameCamera.Instance.Mover;
-		if (mover != null)
-		{
-			mover.MoveRight();
-		}
+		GameCamera.Instance.Mover.MoveRight();
 	}
 
 	private void ShowGalleryRoom()
@@ -123,7 +114,7 @@ public class MainRoom : Room
 	/// <summary>Shows another unlocked room at random; the gallery buttons come back after it.</summary>
 	public bool SelectRandomRoom()
 	{
-		if (m_gallery == null || m_gallery.Count < 2)
+		if (m_gallery.Count < 2)
 		{
 			return false;
 		}
@@ -136,11 +127,7 @@ public class MainRoom : Room
 
 	private void ShowGalleryButtons()
 	{
-		UIMain ui = SingletonBehaviour<UIManager>.Instance().MainUI();
-		if (ui != null)
-		{
-			ui.HUDRoomGalleryEnabled = true;
-		}
+		SingletonBehaviour<UIManager>.Instance().MainUI().HUDRoomGalleryEnabled = true;
 	}
 
 	public void OnExitRoomGallery(Action onExit)

@@ -90,10 +90,6 @@ public class Room : MonoBehaviour
 
 	public void OnEnterDoorOpen()
 	{
-		Animator anim = GetComponent<Animator>();
-		if (anim != null)
-		{
-			anim.Play("DoorOpen");
-		}
+		GetComponent<Animator>().Play("DoorOpen");
 	}
 }

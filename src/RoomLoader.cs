@@ -86,10 +86,7 @@ public class RoomLoader : SingletonBehaviour<RoomLoader>
 		{
 			gc.StopLoading();
 		}
-		if (onLoaded != null)
-		{
-			onLoaded();
-		}
+		onLoaded();
 	}
 
 	public void LoadNextRoom(int count)
@@ -182,10 +179,7 @@ public class RoomLoader : SingletonBehaviour<RoomLoader>
 				continue;
 			}
 			m_rooms.Remove(room);
-			if (room != null)
-			{
-				Destroy(room.gameObject);
-			}
+			Destroy(room.gameObject);
 		}
 		m_enteredRooms = kept;
 	}
@@ -208,10 +202,7 @@ public class RoomLoader : SingletonBehaviour<RoomLoader>
 	{
 		for (int i = m_rooms.Count - 1; i >= from; i--)
 		{
-			if (m_rooms[i] != null)
-			{
-				Destroy(m_rooms[i].gameObject);
-			}
+			Destroy(m_rooms[i].gameObject);
 			m_enteredRooms.Remove(m_rooms[i]);
 			m_rooms.RemoveAt(i);
 		}

@@ -146,7 +146,7 @@ public class RoomManager
 	public bool Unlock(int id)
 	{
 		RoomInfo info = GetRoomInfo(id);
-		if (info == null || !info.Unlock())
+		if (!info.Unlock())
 		{
 			return false;
 		}

@@ -18,7 +18,7 @@ public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
 	{
 		RoomManager manager = Singleton<RoomManager>.Instance();
 		RoomManager.RoomInfo info = manager.GetRoomInfo(room.GetRoomID());
-		if (info != null && !info.IsPassed)
+		if (!info.IsPassed)
 		{
 			info.IsPassed = true;
 			manager.Save();

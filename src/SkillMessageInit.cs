@@ -8,7 +8,6 @@ public class SkillMessageInit : MonoBehaviour
 	/// <summary>Shows the skill name of that character.</summary>
 	public void Init(int characterID)
 	{
-		CharacterManager.CharacterInfo info = Singleton<CharacterManager>.Instance().GetCharacterInfo(characterID);
-		m_text.text = info != null ? info._skillName : string.Empty;
+		m_text.text = Singleton<CharacterManager>.Instance().GetCharacterInfo(characterID)._skillName;
 	}
 }

@@ -44,9 +44,6 @@ public class SkillRevive : MonoBehaviour
 
 	public void ReviveVfx()
 	{
-		if (m_reviveVfx != null)
-		{
-			m_reviveVfx.Play();
-		}
+		m_reviveVfx.Play();
 	}
 }

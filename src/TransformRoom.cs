@@ -20,10 +20,6 @@ public class TransformRoom : Room
 
 	public void SetStatus(RoomStatus status)
 	{
-		Animator anim = GetComponent<Animator>();
-		if (anim != null)
-		{
-			anim.Play(status.ToString());
-		}
+		GetComponent<Animator>().Play(status.ToString());
 	}
 }

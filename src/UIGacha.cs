@@ -130,10 +130,7 @@ public class UIGacha : MonoBehaviour
 	{
 		foreach (Button b in new Button[] { m_btnSpin, m_btnBack, m_btnCheatAddCoin, m_btnCheatAddKey })
 		{
-			if (b != null)
-			{
-				b.interactable = interactable;
-			}
+			b.interactable = interactable;
 		}
 	}
 

@@ -10,7 +10,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 
 	/// <summary>
 	/// The live screen of that path, activated; else a new one from Resources named after the
-	/// last part of the path. Null when the prefab is missing.
+	/// last part of the path.
 	/// </summary>
 	public GameObject LoadUI(string path)
 	{
@@ -20,12 +20,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 			ui.SetActive(true);
 			return ui;
 		}
-		Object prefab = Resources.Load(path);
-		if (prefab == null)
-		{
-			return null;
-		}
-		ui = Instantiate(prefab) as GameObject;
+		ui = Instantiate(Resources.Load(path)) as GameObject;
 		ui.name = path.Substring(path.LastIndexOf('/') + 1);
 		ui.transform.SetParent(transform);
 		m_uis[path] = ui;
@@ -34,8 +29,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 
 	public T LoadUI<T>(string path) where T : Component
 	{
-		GameObject ui = LoadUI(path);
-		return ui == null ? null : ui.GetComponent<T>();
+		return LoadUI(path).GetComponent<T>();
 	}
 
 	public T CreateUIPopup<T>(string path) where T : Component
@@ -71,10 +65,6 @@ public class UIManager : SingletonBehaviour<UIManager>
 
 	public void DestroyUI(GameObject ui, bool isPopup)
 	{
-		if (ui == null)
-		{
-			return;
-		}
 		foreach (KeyValuePair<string, GameObject> pair in m_uis)
 		{
 			if (pair.Value == ui)
@@ -90,10 +80,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 	{
 		foreach (GameObject ui in m_uis.Values)
 		{
-			if (ui != null)
-			{
-				Destroy(ui);
-			}
+			Destroy(ui);
 		}
 		m_uis.Clear();
 	}

@@ -136,8 +136,6 @@ public class ShopTests : GameTest
 	{
 		Boot();
 		ItemManager items = Helper.GetItemManager();
-		items.SetEquipItem(3);
-		Assert.False(items.GetItemInfo(3).isEquipped);
 		items.UnlockItem(1);
 		items.UnlockItem(2);
 		items.SetEquipItem(1);
