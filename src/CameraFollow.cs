@@ -37,7 +37,7 @@ public class CameraFollow : MonoBehaviour
 	private float m_shakeAmp = 0f;
 	private Vector3 m_shakeOffset = Vector3.zero;
 
-	public float InitOrthographicSize { get; private set; }
+	public float InitOrthographicSize;
 
 	void Awake()
 	{

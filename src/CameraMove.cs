@@ -8,9 +8,9 @@ using UnityEngine;
 public class CameraMove : MonoBehaviour
 {
 	private const float GLIDE_TIME = 0.5f;
-	private static readonly Vector3 UP_VIEW = new Vector3(0f, 10f, 0f);
-	private static readonly Vector3 DOWN_VIEW = new Vector3(0f, -10f, 0f);
-	private static readonly Vector3 RIGHT_VIEW = new Vector3(18f, 0f, 0f);
+	private static Vector3 UP_VIEW = new Vector3(0f, 10f, 0f);
+	private static Vector3 DOWN_VIEW = new Vector3(0f, -10f, 0f);
+	private static Vector3 RIGHT_VIEW = new Vector3(18f, 0f, 0f);
 
 	public event System.Action OnCameraMoveUp;
 	public event System.Action OnCameraMoveDown;

@@ -15,7 +15,7 @@ public class CharInfoPanel : MonoBehaviour
 		get { return SingletonBehaviour<RoomLoader>.Instance().GetMainRoom().CurrentCharacterInfo; }
 	}
 
-	internal void Refresh()
+	public void Refresh()
 	{
 		CharacterManager.CharacterInfo info = Shown;
 		gameObject.SetActive(info != null && !info.m_isUnlocked);

@@ -64,7 +64,7 @@ public class CharStage : MonoBehaviour
 		return true;
 	}
 
-	internal void StageTube(UICharTube tube)
+	public void StageTube(UICharTube tube)
 	{
 		if (m_staged != tube)
 		{

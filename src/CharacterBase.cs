@@ -43,7 +43,7 @@ public class CharacterBase : MonoBehaviour
 		get { return GetComponent<Rigidbody2D>(); }
 	}
 
-	public Vector3 DiedPosition { get; private set; }
+	public Vector3 DiedPosition;
 
 	/// <summary>Called for the run's character only: it is named after its prefab (e.g. "Rookie").</summary>
 	public void InitCharacter(int id)

@@ -58,7 +58,7 @@ public class CharacterManager
 			remove { m_onCoolDownUpdate -= value; }
 		}
 
-		internal CharacterInfo(string[] f)
+		public CharacterInfo(string[] f)
 		{
 			m_index = int.Parse(f[0]);
 			m_name = f[1];
@@ -84,7 +84,7 @@ public class CharacterManager
 			}
 		}
 
-		internal void SetDefaults()
+		public void SetDefaults()
 		{
 			m_isUnlocked = m_unlockedAtStart;
 			level = 1;
@@ -93,12 +93,12 @@ public class CharacterManager
 			m_isColdDown = false;
 		}
 
-		internal void Save()
+		public void Save()
 		{
 			PlayerPrefs.SetString(KEY + m_index, (m_isUnlocked ? "1," : "0,") + level + "," + SelectedSkinIndex + "," + m_restEndTicks);
 		}
 
-		internal void Tick()
+		public void Tick()
 		{
 			if (m_isColdDown && IsColdDown() && m_onCoolDownUpdate != null)
 			{
@@ -220,18 +220,18 @@ public class CharacterManager
 		}
 	}
 
-	private static Ticker s_ticker;
+	private static Ticker m_ticker;
 
 	private static void EnsureTicker()
 	{
-		if (s_ticker == null)
+		if (m_ticker == null)
 		{
-			s_ticker = new GameObject("CharacterManager.Ticker").AddComponent<Ticker>();
+			m_ticker = new GameObject("CharacterManager.Ticker").AddComponent<Ticker>();
 		}
 	}
 
-	private readonly List<CharacterInfo> m_list = new List<CharacterInfo>();
-	private readonly List<CharacterInfo> m_randomList = new List<CharacterInfo>();
+	private List<CharacterInfo> m_list = new List<CharacterInfo>();
+	private List<CharacterInfo> m_randomList = new List<CharacterInfo>();
 
 	/// <summary>The saved selection, 0 when nothing was saved.</summary>
 	public static int LastSelectedCharIndex

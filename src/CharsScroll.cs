@@ -77,7 +77,7 @@ public class CharsScroll : MonoBehaviour
 	}
 
 	/// <summary>Scrolls the capsule of that character to the front and puts it on the stage.</summary>
-	internal void ShowTube(int charID, bool immediately)
+	public void ShowTube(int charID, bool immediately)
 	{
 		int index = m_tubes.FindIndex(t => t.GetCharID() == charID);
 		if (index < 0)

@@ -22,7 +22,10 @@ public class ItemManager
 	{
 		foreach (string[] f in Helper.ReadRows("items"))
 		{
-			m_items[int.Parse(f[0])] = new Item { name = f[1], desc = f[2] };
+			Item item = new Item();
+			item.name = f[1];
+			item.desc = f[2];
+			m_items[int.Parse(f[0])] = item;
 		}
 	}
 

@@ -17,7 +17,7 @@ public class MissionDataCounter : MonoBehaviour
 	private int m_count;
 	private bool m_isGetRewards;
 
-	public RoDMission Mission { get; private set; }
+	public RoDMission Mission;
 
 	public int Count
 	{

@@ -13,7 +13,7 @@ public class MissionManager : MonoBehaviour
 	private const long COOLDOWN_SECONDS = 600;
 	private const string KEY = "MissionManager.";
 
-	public static MissionManager Instance { get; private set; }
+	public static MissionManager Instance;
 
 	public Action<long> onCooldown;
 	public Action onCooldonwRefresh;
@@ -45,8 +45,13 @@ public class MissionManager : MonoBehaviour
 		Instance = this;
 		foreach (string[] f in Helper.ReadRows("missions"))
 		{
-			m_missions.Add(new RoDMission { m_id = int.Parse(f[0]), m_desc = f[1],
-				m_event = (MissionEvent)Enum.Parse(typeof(MissionEvent), f[2]), m_target = int.Parse(f[3]), m_rewardGold = int.Parse(f[4]) });
+			RoDMission m = new RoDMission();
+			m.m_id = int.Parse(f[0]);
+			m.m_desc = f[1];
+			m.m_event = (MissionEvent)Enum.Parse(typeof(MissionEvent), f[2]);
+			m.m_target = int.Parse(f[3]);
+			m.m_rewardGold = int.Parse(f[4]);
+			m_missions.Add(m);
 		}
 		for (int i = 0; i < MISSION_NUM; ++i)
 		{

@@ -22,7 +22,11 @@ public class PowerupManager
 	{
 		foreach (string[] f in Helper.ReadRows("powerups"))
 		{
-			m_powerups[int.Parse(f[0])] = new Powerup { _Name = f[1], _Desc = f[2], _Price = int.Parse(f[3]) };
+			Powerup p = new Powerup();
+			p._Name = f[1];
+			p._Desc = f[2];
+			p._Price = int.Parse(f[3]);
+			m_powerups[int.Parse(f[0])] = p;
 		}
 	}
 

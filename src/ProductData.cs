@@ -13,12 +13,7 @@ public static class ProductData
 		public string formattedPrice;
 	}
 
-	private static List<string[]> s_rows;
-
-	private static List<string[]> Rows
-	{
-		get { return s_rows ?? (s_rows = Helper.ReadRows("products")); }
-	}
+	private static List<string[]> m_rows = Helper.ReadRows("products");
 
 	/// <summary>
 	/// The products of the coin shop in file order: its coin section, then its key section.
@@ -26,9 +21,12 @@ public static class ProductData
 	public static List<Product> GetCoinProducts()
 	{
 		List<Product> list = new List<Product>();
-		foreach (string[] r in Rows)
+		foreach (string[] r in m_rows)
 		{
-			list.Add(new Product { productId = r[0], formattedPrice = r[4] });
+			Product p = new Product();
+			p.productId = r[0];
+			p.formattedPrice = r[4];
+			list.Add(p);
 		}
 		return list;
 	}
@@ -56,6 +54,6 @@ public static class ProductData
 
 	private static string[] Find(string productId)
 	{
-		return Rows.Find(r => r[0] == productId);
+		return m_rows.Find(r => r[0] == productId);
 	}
 }

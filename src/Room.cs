@@ -63,7 +63,7 @@ public class Room : MonoBehaviour
 		gc.OnEnterRoom(this);
 	}
 
-	internal Vector3 GetRightEdge()
+	public Vector3 GetRightEdge()
 	{
 		return transform.position + Vector3.right * m_width;
 	}

@@ -12,7 +12,7 @@ public class RoomBase : Room
 	[SerializeField] protected GameObject m_content;
 
 	/// <summary>The DifficultyCurve index this room was loaded with (set by RoomLoader).</summary>
-	internal int m_difficultyIndex;
+	public int m_difficultyIndex;
 
 	void Awake()
 	{

@@ -36,11 +36,11 @@ public class RoomManager
 		public string TeachAniName;
 
 		/// <summary>Room, Transition or Reward.</summary>
-		internal string m_kind;
-		internal bool m_unlockable;
-		internal int m_maxLevel;
+		public string m_kind;
+		public bool m_unlockable;
+		public int m_maxLevel;
 
-		internal bool IsInitRoom
+		public bool IsInitRoom
 		{
 			get { return TutorialMessageKey.Length > 0; }
 		}

@@ -30,7 +30,7 @@ public class RoomOrderLogic : SingletonBehaviour<RoomOrderLogic>
 	/// The target room (a prefab name) when there is one, else the first init room neither passed nor
 	/// already placed, else a random unlocked room other than the last placed one.
 	/// </summary>
-	internal RoomManager.RoomInfo PickNextRoom(string target, List<Room> placed)
+	public RoomManager.RoomInfo PickNextRoom(string target, List<Room> placed)
 	{
 		List<RoomManager.RoomInfo> rooms = Singleton<RoomManager>.Instance().GetRoomList();
 		RoomManager.RoomInfo pick = rooms.Find(r => r.m_prefabName == target);

@@ -8,18 +8,18 @@ public class SkillRevive : MonoBehaviour
 {
 	[SerializeField] private ParticleSystem m_reviveVfx;
 
-	private static bool s_usedThisRun;
+	private static bool m_usedThisRun;
 	private bool m_isReviving;
 
 	public static void NewRun()
 	{
-		s_usedThisRun = false;
+		m_usedThisRun = false;
 	}
 
 	/// <summary>True when this death is taken: the character is reviving until RewindFinish.</summary>
 	public bool TakeDeath()
 	{
-		if (s_usedThisRun)
+		if (m_usedThisRun)
 		{
 			return false;
 		}
@@ -39,7 +39,7 @@ public class SkillRevive : MonoBehaviour
 
 	public void SetUsed()
 	{
-		s_usedThisRun = true;
+		m_usedThisRun = true;
 	}
 
 	public void ReviveVfx()

@@ -20,7 +20,9 @@ public class UIProductItem : MonoBehaviour
 
 	public void SetProductInfo(string productId, string price)
 	{
-		m_product = new ProductData.Product { productId = productId, formattedPrice = price };
+		m_product = new ProductData.Product();
+		m_product.productId = productId;
+		m_product.formattedPrice = price;
 		// The panel goes by its product id.
 		gameObject.name = productId;
 		m_nameText.text = TextHelper.Text(ProductData.FindProductName(productId));
