@@ -22,10 +22,7 @@ public class CharStage : MonoBehaviour
 
 	void OnDestroy()
 	{
-		if (m_gameController != null)
-		{
-			m_gameController.OnLoadCharacterInMainRoom -= OnCharacterLoaded;
-		}
+		m_gameController.OnLoadCharacterInMainRoom -= OnCharacterLoaded;
 	}
 
 	private MainRoom Home
@@ -67,7 +64,7 @@ public class CharStage : MonoBehaviour
 		return true;
 	}
 
-	internal void StageTube(UICharTube tube)
+	public void StageTube(UICharTube tube)
 	{
 		if (m_staged != tube)
 		{

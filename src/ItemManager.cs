@@ -22,7 +22,10 @@ public class ItemManager
 	{
 		foreach (string[] f in Helper.ReadRows("items"))
 		{
-			m_items[int.Parse(f[0])] = new Item { name = f[1], desc = f[2] };
+			Item item = new Item();
+			item.name = f[1];
+			item.desc = f[2];
+			m_items[int.Parse(f[0])] = item;
 		}
 	}
 
@@ -65,14 +68,10 @@ public class ItemManager
 	}
 
 	/// <summary>
-	/// Equips an owned item; the one equipped before is unequipped.
+	/// Equips the item; the one equipped before is unequipped.
 	/// </summary>
 	public void SetEquipItem(int type)
 	{
-		if (!GetItemInfo(type).isOwned)
-		{
-			return;
-		}
 		PlayerPrefs.SetInt(KEY + "Equipped", type);
 		PlayerPrefs.Save();
 	}
