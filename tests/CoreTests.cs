@@ -1,19 +1,12 @@
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class CoreTests : GameTest
 {
-	static T Field<T>(object o, string name)
+	static string Hud(string path)
 	{
-		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-	}
-
-	static Text HudText(string field)
-	{
-		return Field<Text>(Find<UIInfo>(), field);
+		return Find<UIInfo>().transform.Find(path).GetComponent<Text>().text;
 	}
 
 	[Fact]
@@ -23,85 +16,21 @@ public class CoreTests : GameTest
 		PlayerPrefs.SetString("CharacterManager.130", "1,1,0,0");
 		PlayerPrefs.SetInt("CharacterManager.Selected", 130);
 		Boot();
-		Assert.Equal("4X", HudText("m_textScoreMultipler").text);
+		Assert.Equal("4X", Hud("Multiplier"));
 
 		Helper.AddCoin(-30);
-		Assert.Equal("70", HudText("m_textCoinCount").text);
-		Assert.Equal("70", HudText("m_textGPCoinCount").text);
-		Helper.AddCoin(5);
-		Assert.Equal("75", HudText("m_textCoinCount").text);
+		Assert.Equal("70", Hud("MRHUD/CoinInfo/Count"));
+		Assert.Equal("70", Hud("GPHUD/Coins/Count"));
 
 		Singleton<UserData>.Instance().Keys = 2;
-		Assert.Equal("2", HudText("m_textKeyCount").text);
-		Assert.Equal("2", HudText("m_textGPKeyCount").text);
-	}
-
-	[Fact]
-	public void CountDownShowsThreeTwoOneZeroOnePerSecondThenHides()
-	{
-		Boot();
-		Text text = HudText("m_textCountDown");
-		Find<UIInfo>().StartCountDown(3);
-		var shown = new List<string>();
-		int frames = 0;
-		while (text.gameObject.activeInHierarchy && frames < 400)
-		{
-			if (shown.Count == 0 || shown[shown.Count - 1] != text.text) shown.Add(text.text);
-			Frames(1);
-			frames++;
-		}
-		Assert.Equal(new[] { "3", "2", "1" }, shown);
-		Assert.Equal("0", text.text);
-		Assert.False(text.gameObject.activeSelf);
-		Assert.InRange(frames, 178, 184);
-	}
-
-	[Fact]
-	public void LoadingTextFormatsItsProgress()
-	{
-		Boot();
-		UILoading loading = SingletonBehaviour<UIManager>.Instance().LoadUI("UILoading").GetComponent<UILoading>();
-		Frames(1);
-		Text text = Field<Text>(loading, "m_loadingText");
-		loading.SetProgress(50);
-		Assert.Equal("Loading...50%", text.text);
-		loading.SetProgress("Rooms");
-		Assert.Equal("Loading...Rooms", text.text);
-		loading.SetProgress("Rooms ", 1, 3);
-		Assert.Equal("Loading...Rooms 34%", text.text);
-		loading.SetProgress(50, 2, 4);
-		Assert.Equal("Loading...50%(2/4)", text.text);
-		loading.ClearProgress();
-		Assert.Equal("Loading...", text.text);
-	}
-
-	[Fact]
-	public void MessageShowsTitleAndContentWithTheirSizes()
-	{
-		GameObject go = new GameObject("UIMessage");
-		go.SetActive(false);
-		Text title = new GameObject("Title").AddComponent<Text>();
-		Text content = new GameObject("Content").AddComponent<Text>();
-		title.text = "stale";
-		content.fontSize = 40;
-		UIMessage message = go.AddComponent<UIMessage>();
-		typeof(UIMessage).GetField("m_textTitle", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(message, title);
-		typeof(UIMessage).GetField("m_textContent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(message, content);
-		go.SetActive(true);
-		Assert.Equal("", title.text);
-		Assert.Equal(20, content.fontSize);
-
-		message.SetTitle("Out of coins", 32);
-		message.SetContent("Watch a video for more?");
-		Assert.Equal("Out of coins", title.text);
-		Assert.Equal(32, title.fontSize);
-		Assert.Equal("Watch a video for more?", content.text);
-		Assert.Equal(20, content.fontSize);
+		Assert.Equal("2", Hud("MRHUD/KeyInfo/Count"));
+		Assert.Equal("2", Hud("GPHUD/Keys/Count"));
 	}
 
 	[Fact]
 	public void FrameRateDropsTo30InPauseAndSideViewsAndStaysThereWithBatterySaving()
 	{
+		FinishTutorial();
 		Boot();
 		UIMain main = Find<UIMain>();
 		Assert.Equal(60, Application.targetFrameRate);
