@@ -77,46 +77,26 @@ public class CameraTutorialTests : GameTest
 		Assert.Equal(-10f, cam.position.z);
 	}
 
-	[Fact]
-	public void SpikeDeathSlowsTimeThenRestoresItAndZooms()
-	{
-		Boot();
-		StartRun();
-		Frames(60);
-		Camera cam = Camera.main;
-		float size = cam.orthographicSize;
-		CharacterBase character = Game.GetCharacter();
-		character.Die(CharacterBase.eCharacterDeathCause.SPIKE);
-		Vector3 died = character.DiedPosition;
-
-		Frames(45);
-		Assert.Equal(0.25f, Time.timeScale);
-		Assert.True(cam.orthographicSize < size * 0.7f, "the camera did not zoom in");
-		Assert.InRange(cam.transform.position.x, died.x - 0.5f, died.x + 0.5f);
-
-		Frames(120);
-		Assert.Equal(1f, Time.timeScale);
-		Assert.Equal(size, cam.orthographicSize);
-	}
-
 	/// <summary>
-	/// The delay and the length run on real time whatever the time scale and frame rate; the
-	/// ratio scales the speed the run had. Slow motion ends at normal speed (GameController forces 1).
+	/// A spike death slows time and zooms in on the body. The slow motion's delay and length run
+	/// on real time whatever the time scale and frame rate; the ratio scales the speed the run had.
+	/// Slow motion ends at normal speed (GameController forces 1).
 	/// </summary>
 	[Fact]
-	public void SlowMotionStartsAfterItsDelayAndLastsItsLengthInRealTime()
+	public void SpikeDeathSlowsTimeInRealTimeAndZooms()
 	{
 		Boot();
 		StartRun();
 		Frames(60);
 		cfgDeathEffects.sDeathEffectParams p = Singleton<GameManager>.Instance().GetConfigsCenter().GetComponent<cfgDeathEffects>()
 			.GetDeathEffectParams(CharacterBase.eCharacterDeathCause.SPIKE);
-		// A delay of 0 would never end the slow motion (GameController), so the data keeps it above 0.
-		Assert.True(p.slowmo && p.slowmoDelay > 0f && p.slowmoLength > 0f && p.slowmoRatio > 0f && p.slowmoRatio < 1f);
+		Camera cam = Camera.main;
+		float size = cam.orthographicSize;
+		CharacterBase character = Game.GetCharacter();
 
 		const float frame = 1f / 30f;
 		Time.timeScale = 2f;
-		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
+		character.Die(CharacterBase.eCharacterDeathCause.SPIKE);
 		float start = Time.unscaledTime;
 		while (Time.timeScale == 2f && Time.unscaledTime - start < 3f) Player.Frame(frame);
 		float slowed = Time.unscaledTime;
@@ -127,6 +107,10 @@ public class CameraTutorialTests : GameTest
 		// The first slow frame counts a whole frame at the new scale, so the length may end up to 0.1 s short.
 		Assert.InRange(Time.unscaledTime - slowed, p.slowmoLength - 0.15f, p.slowmoLength + frame + 0.001f);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.True(cam.orthographicSize < size * 0.7f, "the camera did not zoom in");
+		Assert.InRange(cam.transform.position.x, character.DiedPosition.x - 0.5f, character.DiedPosition.x + 0.5f);
+		Frames(60);
+		Assert.Equal(size, cam.orthographicSize);
 	}
 
 	[Fact]
@@ -156,6 +140,9 @@ public class CameraTutorialTests : GameTest
 		UIScientistBottomMessage message = Find<UIScientistBottomMessage>();
 		Assert.Equal(TextHelper.Text("TXT_ON_YOUR_OWN"), message.m_message.text);
 		Assert.Equal(GameController.eGameState.COMMON_PAUSE, Game.GetCurrentGameState());
+		x = Game.GetCharacter().transform.position.x;
+		Frames(30);
+		Assert.InRange(Game.GetCharacter().transform.position.x, x, x + 0.2f);	// it stops a frame after the message
 		message.OnButtonClick();
 		Frames(1);
 		Assert.Equal(GameController.eGameState.PLAYING, Game.GetCurrentGameState());
