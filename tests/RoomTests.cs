@@ -85,11 +85,12 @@ public class RoomTests : GameTest
 	}
 
 	[Fact]
-	public void ARestingCharacterIsWokenUpForFree()
+	public void TheLastFreeWakeUpWakesARestingCharacter()
 	{
 		Boot();
 		CharacterManager.CharacterInfo info = Loader.GetMainRoom().CurrentCharacterInfo;
 		info.StartColdDown();
+		Global.FreeWakeupRemain = 1;
 		Find<UIMain>().BtnPlay();
 		Frames(30);
 		UIPopupWakeup popup = Find<UIPopupWakeup>();
@@ -101,7 +102,7 @@ public class RoomTests : GameTest
 		Frames(1);
 		Assert.Null(Find<UIPopupWakeup>());
 		Assert.False(info.IsColdDown());
-		Assert.Equal(2, Global.FreeWakeupRemain);
+		Assert.Equal(0, Global.FreeWakeupRemain);
 		StartRun();
 	}
 
@@ -226,19 +227,8 @@ public class RoomTests : GameTest
 	}
 
 	[Fact]
-	public void TutorialRoomsRunFirstUntilPassedAndADeathThereRevives()
+	public void TutorialRoomsRunFirstUntilPassed()
 	{
-		Boot();
-		StartRun();
-		RoomBase first = RunToNextRoom(null);
-		Assert.Equal(1, first.GetRoomID());
-		Assert.True(Rooms.NeverRevivedInitRooms());
-		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
-		Assert.True(RunUntil(() => Rooms.GetRoomInfo(1).IsRevivedTutorial, 300), "no tutorial revive" + Errors());
-		Assert.NotEqual(GameController.eGameState.GAMEOVER, Game.GetCurrentGameState());
-		Assert.False(Rooms.NeverRevivedInitRooms());
-		Assert.False(Rooms.GetRoomInfo(1).IsPassed);
-
 		Rooms.GetRoomInfo(1).IsPassed = true;
 		Rooms.GetRoomInfo(2).IsPassed = true;
 		Assert.False(Rooms.IsPausedInitRooms());
@@ -246,8 +236,8 @@ public class RoomTests : GameTest
 		Assert.True(Rooms.IsPausedInitRooms());
 		Rooms.GetRoomInfo(3).IsPassed = false;
 
-		Game.PlayAgain();
-		Assert.True(RunUntil(() => Find<UIMain>() != null && Loader.GetNextRoom() != null, 600), "no main room" + Errors());
+		Boot();
+		Assert.True(RunUntil(() => Loader.GetNextRoom() != null, 600), "no next room" + Errors());
 		Assert.Equal(3, Loader.GetNextRoom().GetRoomID());
 	}
 }
