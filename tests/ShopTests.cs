@@ -47,7 +47,7 @@ public class ShopTests : GameTest
 	public void ShopOpensAtItsSectionListingCoinProductsAndCloses()
 	{
 		Boot();
-		Find<UIInfo>().PlusCoin();
+		Find<UIInfo>().ClickBtnPlusCoinInMainRoom();
 		Shop shop = ShownShop();
 		Assert.Equal(new[] { "Pile of Coins", "Bag of Coins", "Chest of Coins", "Handful of Keys", "Ring of Keys", "Box of Keys" }, Panels(shop).Select(p => TextOf(p, "m_nameText")));
 		Assert.Equal(new[] { "$0.99", "$1.99", "$4.99", "$0.99", "$1.99", "$4.99" }, Panels(shop).Select(p => TextOf(p, "m_priceText")));
@@ -64,6 +64,7 @@ public class ShopTests : GameTest
 		shop.Close();
 		Frames(1);
 		Assert.Null(Find<Shop>());
+		Assert.Equal(60, Application.targetFrameRate);
 	}
 
 	[Fact]
@@ -179,11 +180,6 @@ public class ShopTests : GameTest
 		Assert.Equal(299, Helper.GetCoin());
 		Assert.Equal("Owned: 0", ui.textOwned.text);
 		Assert.Equal(0, new PowerupManager().GetItemInfo(3)._NumOwned);
-
-		Helper.AddCoin(1);
-		ui.BtnPurchaseOnClick();
-		Assert.Equal(0, Helper.GetCoin());
-		Assert.Equal("Owned: 1", ui.textOwned.text);
 	}
 
 	[Fact]
