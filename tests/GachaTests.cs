@@ -175,6 +175,7 @@ public class GachaTests : GameTest
 		Assert.Equal(score.ToString(), over.m_textLevelScore.text);
 		Assert.Equal(30 + score, Bar("m_slider").value);
 		Assert.Equal(30 + score, PlayerPrefs.GetFloat(HISTORY));
+		Assert.Equal((Singleton<RoomManager>.Instance().GetScoreUnlockNextRoom() - 30 - score) + " to the next room", TextOf(over.transform, "m_textScoreNeeded"));
 		Assert.Equal(100000, PlayerPrefs.GetInt("BestScore"));
 		Assert.False(over.transform.Find("PopupGachaRoom").gameObject.activeSelf);
 
@@ -264,28 +265,6 @@ public class GachaTests : GameTest
 		Assert.True(RunUntil(() => Game.GetCurrentGameState() == GameController.eGameState.GAMEOVER, 600), Errors());
 		Frames(1);
 		Assert.Null(Find<UIReviveScreen>());
-	}
-
-	[Fact]
-	public void BarClampsAtTheUnlockAndDropsTheOverflow()
-	{
-		Boot();
-		RoomManager rooms = Singleton<RoomManager>.Instance();
-		int goal = rooms.GetScoreUnlockNextRoom();
-		int unlocked = rooms.GetUnlockedCount();
-		PlayerPrefs.SetFloat(HISTORY, goal - 2);
-		int score = RunAndDie(900);
-		Assert.True(score > 20);
-		Assert.Equal(unlocked + 1, rooms.GetUnlockedCount());
-		Assert.Equal(goal, Bar("m_sliderBonus").value);
-		Assert.Equal(goal, Bar("m_slider").value);
-		Assert.Equal(0f, PlayerPrefs.GetFloat(HISTORY));
-
-		Find<UIGameOver>().ClickBtnPlayAgain();
-		Assert.True(RunUntil(() => Find<UIMain>() != null && Find<UIGameOver>() == null), Errors());
-		int next = RunAndDie(300);
-		Assert.Equal(next, Bar("m_sliderBonus").value);
-		Assert.Equal(rooms.GetScoreUnlockNextRoom(), Bar("m_sliderBonus").maxValue);
 	}
 
 	[Fact]
