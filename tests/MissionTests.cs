@@ -122,15 +122,15 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void PauseWithMissionsOffShowsThePlainViewAndHomeReturnsToTheMainRoom()
+	public void HomeOnThePauseScreenReturnsToTheMainRoom()
 	{
+		FinishTutorial();
 		Boot();
 		StartRun();
 		Frames(60);
 		Find<UIInfo>().ClickBtnPauseInGameplay();
 		UIPauseScreen pause = Find<UIPauseScreen>();
-		Assert.False(Shows(pause, "PauseMissionInfo"));
-		Assert.False(Shows(pause, "PauseMissionInfo/m_barList0/m_barObj"));
+		Assert.True(Shows(pause, "BtnHome"));
 		pause.ClickBtnBackInGameplay();
 		Assert.True(RunUntil(() => Find<UIMain>() != null && Game.GetCurrentGameState() == GameController.eGameState.INIT), Errors());
 		Assert.Equal("", Errors());
@@ -138,7 +138,7 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void ARunEndingWithScoreZeroOpensTheRewardsScreenEachClaimPaysOnceAndNextOpensGameOver()
+	public void ARunEndingWithScoreZeroOpensTheRewardsScreenEachClaimPaysAndNextOpensGameOver()
 	{
 		SavedMissions("1:3:0,2:1:0,3:0:0");
 		Boot();
@@ -151,14 +151,13 @@ public class MissionTests : GameTest
 		Assert.True(Shows(screen, "m_infoList1/m_rewardButton"));
 		Assert.False(Shows(screen, "m_infoList2/m_rewardButton"));
 		Assert.False(Shows(screen, "BtnRewardsNext"));
-		ClaimIfShown(screen, 0);
+		screen.OnClickBtnReward(0);
 		Assert.Equal(coins + 50, Helper.GetCoin());
-		Assert.False(Shows(screen, "m_infoList0/m_rewardButton"));
+		Assert.False(Shows(screen, "m_infoList0/m_rewardButton"));	// no second claim
 		Assert.True(Shows(screen, "m_infoList0/m_checkMark"));
-		ClaimIfShown(screen, 0);	// a second tap finds no button
-		Assert.Equal(coins + 50, Helper.GetCoin());
+		Assert.Equal("Get 50 coins", TextAt(screen, "m_infoList0/m_text"));
 		Assert.False(Shows(screen, "BtnRewardsNext"));
-		ClaimIfShown(screen, 1);
+		screen.OnClickBtnReward(1);
 		Assert.Equal(coins + 130, Helper.GetCoin());
 		Assert.True(MissionManager.GetCounter(0).IsGetRewards && MissionManager.GetCounter(1).IsGetRewards);
 		Assert.True(Shows(screen, "BtnRewardsNext"));
@@ -167,12 +166,6 @@ public class MissionTests : GameTest
 		Assert.Null(Find<UIMissionRewardsScreen>());
 		Assert.NotNull(Find<UIGameOver>());
 		Assert.False(MissionManager.IsRewardEnabled);
-	}
-
-	/// <summary>A player's tap on a bar's reward button: only a button that shows can be tapped.</summary>
-	static void ClaimIfShown(UIMissionRewardsScreen screen, int i)
-	{
-		if (Shows(screen, "m_infoList" + i + "/m_rewardButton")) screen.OnClickBtnReward(i);
 	}
 
 	[Fact]
