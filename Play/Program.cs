@@ -1,8 +1,8 @@
 // The Play host does the engine's part: it registers and loads the Main scene, then reads commands
 // from standard input, one a line, and prints what the screen shows after each:
 //   frames N                  run N frames of 1/60 s
-//   tap NAME METHOD [ARG ...] call METHOD on the components of the active object NAME, as a button's
-//                             On Click, an animation event or an engine message would
+//   tap NAME METHOD [ARG ...] call the public METHOD (or public delegate field) on the components of
+//                             the active object NAME, as a button's On Click would
 //   hold N                    press (the mouse or one touch) for N frames, then let go (one more frame)
 //   show                      print the frame rate and volumes, and the tree of active objects with
 //                             the text each Text shows
@@ -98,19 +98,19 @@ static class Program
 		GameObject go = FindActive(words[0]);
 		if (go == null) return "no active object " + words[0];
 		string[] args = words.Skip(2).ToArray();
-		const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		const BindingFlags pub = BindingFlags.Instance | BindingFlags.Public;
 		foreach (Component c in go.GetComponents<Component>())
 		{
 			for (Type t = c.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
-				foreach (MethodInfo m in t.GetMethods(all | BindingFlags.DeclaredOnly))
+				foreach (MethodInfo m in t.GetMethods(pub | BindingFlags.DeclaredOnly))
 				{
 					ParameterInfo[] ps = m.GetParameters();
 					if (m.Name != words[1] || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.HasDefaultValue)) continue;
 					object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 					return Call(c, m.Name, () => m.Invoke(c, values));
 				}
-				FieldInfo f = t.GetField(words[1], all | BindingFlags.DeclaredOnly);
+				FieldInfo f = t.GetField(words[1], pub | BindingFlags.DeclaredOnly);
 				if (f != null && f.GetValue(c) is Delegate d)
 					return Call(c, f.Name, () => d.DynamicInvoke(args.Select((a, i) => Convert(a, d.Method.GetParameters()[i].ParameterType)).ToArray()));
 			}
