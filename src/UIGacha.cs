@@ -21,18 +21,6 @@ public class UIGacha : MonoBehaviour
 	private bool m_locked;
 	private GameObject m_spotLight;
 
-	protected void Awake()
-	{
-		if (m_btnSpin != null)
-		{
-			m_btnSpin.onClick.AddListener(ClickBtnSpin);
-		}
-		if (m_btnBack != null)
-		{
-			m_btnBack.onClick.AddListener(ClickBtnBack);
-		}
-	}
-
 	protected void OnEnable()
 	{
 		OnInit();

@@ -1,8 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): the
-// components keep their values (text, colour, sprite, interactable, slider value); a button's
-// onClick calls its listeners when invoked. Nothing is drawn.
-using System;
-using System.Collections.Generic;
+// components keep their values (text, colour, sprite, interactable, slider value). Nothing is drawn
+// and nothing clicks: a button's onClick only takes listeners (the host taps the handlers).
 
 namespace UnityEngine
 {
@@ -21,9 +19,7 @@ namespace UnityEngine.Events
 
 	public class UnityEvent
 	{
-		readonly List<UnityAction> m_listeners = new List<UnityAction>();
-		public void AddListener(UnityAction call) { m_listeners.Add(call); }
-		public void Invoke() { foreach (UnityAction a in m_listeners.ToArray()) a(); }
+		public void AddListener(UnityAction call) { }
 	}
 }
 
