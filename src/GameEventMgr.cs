@@ -1,17 +1,9 @@
-using System;
-
 /// <summary>
-/// Hands each game event to the listeners of OnEvent.
+/// Takes GameController's game events; nothing in the project listens to them.
 /// </summary>
 public class GameEventMgr
 {
-	public event Action<GameEvent, GameEventParam> OnEvent;
-
 	public void SendEvent(GameEvent e, GameEventParam param)
 	{
-		if (OnEvent != null)
-		{
-			OnEvent(e, param);
-		}
 	}
 }

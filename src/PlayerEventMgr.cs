@@ -1,17 +1,9 @@
-using System;
-
 /// <summary>
-/// Hands each player event to the listeners of OnEvent.
+/// Takes the player events of GameController and the gacha; nothing in the project listens to them.
 /// </summary>
 public class PlayerEventMgr
 {
-	public event Action<PlayerEventParam> OnEvent;
-
 	public void SendEvent(PlayerEventParam param)
 	{
-		if (OnEvent != null)
-		{
-			OnEvent(param);
-		}
 	}
 }
