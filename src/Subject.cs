@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A value's observers: whoever changes the value calls Notify. Handlers of destroyed objects are
-/// skipped and dropped, as screens subscribe by method and are destroyed without unsubscribing.
+/// A value's observers: whoever changes the value calls Notify.
 /// </summary>
 public class Subject : MonoBehaviour
 {
@@ -11,19 +10,9 @@ public class Subject : MonoBehaviour
 
 	public void Notify()
 	{
-		if (OnNotify == null)
+		if (OnNotify != null)
 		{
-			return;
-		}
-		foreach (Action handler in OnNotify.GetInvocationList())
-		{
-			UnityEngine.Object owner = handler.Target as UnityEngine.Object;
-			if (!ReferenceEquals(owner, null) && owner == null)
-			{
-				OnNotify -= handler;
-				continue;
-			}
-			handler();
+			OnNotify();
 		}
 	}
 }
