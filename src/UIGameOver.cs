@@ -72,6 +72,5 @@ public class UIGameOver : MonoBehaviour
 	public void ClickBtnPlayAgain()
 	{
 		SingletonBehaviour<GameController>.Instance().PlayAgain();
-		SingletonBehaviour<UIManager>.Instance().DestroyUI("UIGameOver", false);
 	}
 }
