@@ -1,5 +1,5 @@
-// Stand-ins for the plug-ins the scripts call: the Spine runtime (SkeletonAnimation remembers its
-// animation, skin, colour and time scale; nothing is animated or drawn), 2D Toolkit (tk2dSprite remembers its sprite and
+// Stand-ins for the plug-ins the scripts call: the Spine runtime (SkeletonAnimation keeps its colour
+// and time scale; nothing is animated or drawn), 2D Toolkit (tk2dSprite remembers its sprite and
 // colour) and iTween (MoveTo really moves the object over the given time, then sends its onComplete
 // message).
 using System.Collections;
@@ -10,15 +10,13 @@ namespace Spine
 	public class AnimationState
 	{
 		public float TimeScale = 1f;
-		public string AnimationName { get; private set; }
-		public void SetAnimation(int trackIndex, string animationName, bool loop) { AnimationName = animationName; }
+		public void SetAnimation(int trackIndex, string animationName, bool loop) { }
 	}
 
 	public class Skeleton
 	{
 		public float r = 1f, g = 1f, b = 1f;
-		public string SkinName { get; private set; }
-		public void SetSkin(string skinName) { SkinName = skinName; }
+		public void SetSkin(string skinName) { }
 	}
 }
 

@@ -62,7 +62,7 @@ namespace UnityEngine
 		public static void Log(object message) { Write("", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogError(object message, Object context) { Write("Error: ", message + " (" + (context ? context.name : "null") + ")"); }
-		public static void LogException(Exception e) { Write("Exception: ", e); }
+		internal static void LogException(Exception e) { Write("Exception: ", e); }
 	}
 
 	public static class PlayerPrefs
@@ -100,7 +100,7 @@ namespace UnityEngine
 	/// <summary>A placeholder clip lasts one second.</summary>
 	public class AudioClip : Object
 	{
-		public float length { get { return 1f; } }
+		internal float length { get { return 1f; } }
 	}
 
 	public sealed class WaitForSeconds
@@ -220,9 +220,8 @@ namespace UnityEngine
 	{
 		[SerializeField] float m_Duration = 1f;
 		public float duration { get { return m_Duration; } set { m_Duration = value; } }
-		public bool isPlaying { get; private set; }
-		public void Play(bool withChildren = true) { isPlaying = true; }
-		public void Stop(bool withChildren = true) { isPlaying = false; }
+		public void Play(bool withChildren = true) { }
+		public void Stop(bool withChildren = true) { }
 	}
 
 	public class Renderer : Behaviour
@@ -272,14 +271,13 @@ namespace UnityEngine
 	public enum RigidbodyInterpolation2D { None, Interpolate }
 
 	/// <summary>Its velocity moves the object each frame (scaled time). Unless kinematic, gravity (the
-	/// engine's default, 9.81 down, times gravityScale) pulls it, and falling it stops on the top of a
-	/// collider beneath it (StandIn.Player.Physics); no other collisions.</summary>
+	/// engine's default, 9.81 down) pulls it, and falling it stops on the top of a collider beneath it
+	/// (StandIn.Player.Physics); no other collisions.</summary>
 	public sealed class Rigidbody2D : Component
 	{
 		[SerializeField] float m_Mass = 1f;
 		public Vector2 velocity;
 		public bool isKinematic;
-		public float gravityScale = 1f;
 		public RigidbodyInterpolation2D interpolation;
 		public float mass { get { return m_Mass; } set { m_Mass = value; } }
 

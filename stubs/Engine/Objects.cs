@@ -48,8 +48,6 @@ namespace UnityEngine
 		internal bool m_isAsset;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -139,7 +137,7 @@ namespace UnityEngine
 				Collect(child.gameObject, includeInactive, list);
 		}
 
-		public void SendMessage(string methodName, object value = null)
+		internal void SendMessage(string methodName, object value = null)
 		{
 			if (!activeInHierarchy) return;
 			foreach (Component c in m_components.ToArray())
