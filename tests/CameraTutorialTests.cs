@@ -5,11 +5,6 @@ using Xunit;
 
 public class CameraTutorialTests : GameTest
 {
-	static bool Shows(Component ui, string child)
-	{
-		return ui.transform.Find(child).gameObject.activeInHierarchy;
-	}
-
 	static bool PauseShows()
 	{
 		return Find<UIInfo>().PauseButton.gameObject.activeInHierarchy;

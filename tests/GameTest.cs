@@ -111,6 +111,13 @@ public abstract class GameTest
 		return Player.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
 	}
 
+	/// <summary>Whether the child at that path shows.</summary>
+	protected static bool Shows(Component root, string path)
+	{
+		Transform t = root.transform.Find(path);
+		return t != null && t.gameObject.activeInHierarchy;
+	}
+
 	protected static GameObject FindObject(string name)
 	{
 		return Player.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);

@@ -16,12 +16,6 @@ public class MissionTests : GameTest
 			PlayerPrefs.SetString("MissionManager.CooldownEnd", (DateTime.UtcNow.Ticks + cooldownSeconds * TimeSpan.TicksPerSecond).ToString());
 	}
 
-	static bool Shows(Component root, string path)
-	{
-		Transform t = root.transform.Find(path);
-		return t != null && t.gameObject.activeInHierarchy;
-	}
-
 	static string TextAt(Component root, string path)
 	{
 		return root.transform.Find(path).GetComponent<Text>().text;
@@ -122,8 +116,13 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void HomeOnThePauseScreenReturnsToTheMainRoom()
+	public void HomeOnThePauseScreenShowsOnlyPastTheTutorialAndReturnsToTheMainRoom()
 	{
+		// in the tutorial, the device's pause in the main room opens the pause screen without Home
+		Boot();
+		Find<UIInfo>().gameObject.SendMessage("OnApplicationPause", true);
+		Assert.False(Shows(Find<UIPauseScreen>(), "BtnHome"));
+
 		FinishTutorial();
 		Boot();
 		StartRun();

@@ -137,7 +137,7 @@ namespace UnityEngine
 				Collect(child.gameObject, includeInactive, list);
 		}
 
-		internal void SendMessage(string methodName, object value = null)
+		public void SendMessage(string methodName, object value = null)
 		{
 			if (!activeInHierarchy) return;
 			foreach (Component c in m_components.ToArray())
