@@ -1,8 +1,9 @@
 // The Play host does the engine's part: it registers and loads the Main scene, then reads commands
 // from standard input, one a line, and prints what the screen shows after each:
 //   frames N                  run N frames of 1/60 s
-//   tap NAME METHOD [ARG ...] call the public METHOD (or public delegate field) on the components of
-//                             the active object NAME, as a button's On Click would
+//   tap NAME METHOD [ARG ...] call a public METHOD that the game's own classes (src/) declare on the
+//                             components of the active object NAME, as a button's On Click would, or a
+//                             component's get_ getter to read a value (get_position)
 //   hold N                    press (the mouse or one touch) for N frames, then let go (one more frame)
 //   show                      print the frame rate and volumes, and the tree of active objects with
 //                             the text each Text shows
@@ -106,13 +107,11 @@ static class Program
 				foreach (MethodInfo m in t.GetMethods(pub | BindingFlags.DeclaredOnly))
 				{
 					ParameterInfo[] ps = m.GetParameters();
-					if (m.Name != words[1] || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.HasDefaultValue)) continue;
+					bool tappable = m.IsSpecialName ? m.Name.StartsWith("get_") : t.Assembly == typeof(global::Main).Assembly;
+					if (!tappable || m.Name != words[1] || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.HasDefaultValue)) continue;
 					object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 					return Call(c, m.Name, () => m.Invoke(c, values));
 				}
-				FieldInfo f = t.GetField(words[1], pub | BindingFlags.DeclaredOnly);
-				if (f != null && f.GetValue(c) is Delegate d)
-					return Call(c, f.Name, () => d.DynamicInvoke(args.Select((a, i) => Convert(a, d.Method.GetParameters()[i].ParameterType)).ToArray()));
 			}
 		}
 		return "no method " + words[1] + " on " + go.name;

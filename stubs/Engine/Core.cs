@@ -271,14 +271,13 @@ namespace UnityEngine
 	public enum RigidbodyInterpolation2D { None, Interpolate }
 
 	/// <summary>Its velocity moves the object each frame (scaled time). Unless kinematic, gravity (the
-	/// engine's default, 9.81 down, times gravityScale) pulls it, and falling it stops on the top of a collider beneath it
+	/// engine's default, 9.81 down) pulls it, and falling it stops on the top of a collider beneath it
 	/// (StandIn.Player.Physics); no other collisions.</summary>
 	public sealed class Rigidbody2D : Component
 	{
 		[SerializeField] float m_Mass = 1f;
 		public Vector2 velocity;
 		public bool isKinematic;
-		public float gravityScale = 1f;
 		public RigidbodyInterpolation2D interpolation;
 		public float mass { get { return m_Mass; } set { m_Mass = value; } }
 

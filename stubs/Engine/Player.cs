@@ -128,7 +128,7 @@ namespace StandIn
 			foreach (Rigidbody2D rb in bodies)
 			{
 				BoxCollider2D box = rb.isKinematic ? null : rb.GetComponent<BoxCollider2D>();
-				if (!rb.isKinematic) rb.velocity.y -= 9.81f * rb.gravityScale * Time.deltaTime;
+				if (!rb.isKinematic) rb.velocity.y -= 9.81f * Time.deltaTime;
 				float centre = box != null ? (box.min.y + box.max.y) / 2f : 0f;
 				rb.transform.position += (Vector3)(rb.velocity * Time.deltaTime);
 				if (box == null || !box.enabled || rb.velocity.y >= 0f) continue;
