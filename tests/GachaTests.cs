@@ -60,11 +60,13 @@ public class GachaTests : GameTest
 	}
 
 	[Fact]
-	public void SpinUpgradesCharacterThenGivesMaxLevel()
+	public void SpinCostsOncePerSpinUpgradesThenGivesMaxLevelAndWithoutCoinsOpensTheShop()
 	{
 		AllCharactersUnlocked(200);
 		UIGachaCharacter gacha = OpenGacha();
 		gacha.ClickBtnSpin();
+		gacha.ClickBtnSpin();
+		gacha.ClickBtnBack();	// locked while it spins
 		Transform popup = Popup(gacha, "PopupUpgradeChar");
 		Assert.True(RunUntil(() => popup.gameObject.activeInHierarchy, 300), Errors());
 		Assert.Equal(100, Helper.GetCoin());
@@ -83,33 +85,12 @@ public class GachaTests : GameTest
 		Assert.False(popup.gameObject.activeSelf);
 		Assert.Contains(TextOf(max, "Text1"), Chars.GetCharacterList().Select(c => c.m_name));
 		Assert.True(max.Find("ButtonPrize").gameObject.activeSelf);
-	}
 
-	[Fact]
-	public void SpinCostsOncePerSpinAndWithoutCoinsOpensTheShop()
-	{
-		AllCharactersUnlocked(250);
-		UIGachaCharacter gacha = OpenGacha();
 		gacha.ClickBtnSpin();
-		gacha.ClickBtnSpin();
-		gacha.ClickBtnBack();
-		Assert.Equal(150, Helper.GetCoin());
-		Assert.Equal(1, Chars.GetCharacterList().Sum(c => c.level - 1));
-		Transform popup = Popup(gacha, "PopupUpgradeChar");
-		Assert.True(RunUntil(() => popup.gameObject.activeInHierarchy, 300), Errors());
-
 		gacha.ClickBtnSpinAgainInCharacterGacha();
-		Assert.Equal(50, Helper.GetCoin());
-		Assert.True(RunUntil(() => popup.gameObject.activeInHierarchy, 300), Errors());
-		Assert.Equal(2, Chars.GetCharacterList().Sum(c => c.level - 1));
-
-		gacha.ClickBtnSpinAgainInCharacterGacha();
-		gacha.Spin();
 		Frames(2);
-		Assert.Equal(50, Helper.GetCoin());
-		Assert.Equal(2, Chars.GetCharacterList().Sum(c => c.level - 1));
 		Assert.NotNull(Find<Shop>());
-
+		Assert.Equal(0, Helper.GetCoin());
 		gacha.ClickBtnBackInCharacterGacha();
 		Frames(2);
 		Assert.Null(Find<UIGachaCharacter>());
@@ -145,17 +126,22 @@ public class GachaTests : GameTest
 		return Find<UIGameOver>().transform.Find(name).GetComponent<ProgressBar>();
 	}
 
-	/// <summary>A run past the tutorial rooms (all passed), ended by a death; waits for the score's tally.</summary>
-	static int RunAndDie(int frames)
+	/// <summary>
+	/// A run past the tutorial rooms (all passed), ended by a death and "no" on the revive screen
+	/// (past the mission rewards, which show while one is unclaimed); with toFill, the saved progress
+	/// is set so that the score leaves that much to the next room. Waits for the score's tally.
+	/// </summary>
+	static int RunAndDie(int frames, int toFill = -1)
 	{
 		FinishTutorial();
 		foreach (CharacterManager.CharacterInfo c in Chars.GetCharacterList()) c.ClearColdDown();
 		StartRun();
 		Frames(frames);
 		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);
+		if (toFill >= 0) PlayerPrefs.SetFloat(HISTORY, Singleton<RoomManager>.Instance().GetScoreUnlockNextRoom() - Game.GetDistance() - toFill);
 		Assert.True(RunUntil(() => Find<UIReviveScreen>() != null, 600), "no revive screen" + Errors());
 		Find<UIReviveScreen>().ClickBtnNo();
-		if (Find<UIMissionRewardsScreen>() != null) Find<UIMissionRewardsScreen>().OnClickBtnNext();
+		if (MissionManager.IsRewardEnabled) Find<UIMissionRewardsScreen>().OnClickBtnNext();
 		Assert.True(RunUntil(() => Find<UIGameOver>() != null, 60), "game over did not show" + Errors());
 		int score = Game.GetDistance();
 		Assert.True(score > 1);
@@ -188,14 +174,12 @@ public class GachaTests : GameTest
 	}
 
 	[Fact]
-	public void FullBarUnlocksRoomAndPlayWithGachaRoomStartsThere()
+	public void AnExactlyFullBarUnlocksRoomAndPlayWithGachaRoomStartsThere()
 	{
 		Boot();
 		RoomManager rooms = Singleton<RoomManager>.Instance();
-		int goal = rooms.GetScoreUnlockNextRoom();
 		int unlocked = rooms.GetUnlockedCount();
-		PlayerPrefs.SetFloat(HISTORY, goal - 20);
-		RunAndDie(600);
+		RunAndDie(600, 0);
 		Transform popup = Find<UIGameOver>().transform.Find("PopupGachaRoom");
 		Assert.True(popup.gameObject.activeSelf);
 		Assert.Equal(unlocked + 1, rooms.GetUnlockedCount());
@@ -232,8 +216,9 @@ public class GachaTests : GameTest
 	}
 
 	/// <summary>
-	/// At game over the revive screen refuses an ad (none loaded) and too few coins; a revive for
-	/// coins goes on from the revive point without scoring the move back, once a run.
+	/// At game over the revive screen shows its price and refuses an ad (none loaded) and too few
+	/// coins; a revive for coins goes on with the play HUD from the revive point without scoring the
+	/// move back, once a run.
 	/// </summary>
 	[Fact]
 	public void TheReviveScreenRevivesForCoinsOnceARun()
@@ -251,6 +236,7 @@ public class GachaTests : GameTest
 		screen.ClickBtnReviveCoin();
 		Frames(2);
 		Assert.Equal(Global.REVIVE_COST - 1, Helper.GetCoin());
+		Assert.Equal(Global.REVIVE_COST.ToString(), screen.m_textPrice.text);
 		Assert.Equal(GameController.eGameState.GAMEOVER, Game.GetCurrentGameState());
 
 		Helper.AddCoin(1);
@@ -259,6 +245,7 @@ public class GachaTests : GameTest
 		Frames(1);
 		Assert.Equal(0, Helper.GetCoin());
 		Assert.Null(Find<UIReviveScreen>());
+		Assert.True(Shows(Find<UIInfo>(), "GPHUD"));
 		Assert.Equal(score, Game.GetDistance());
 
 		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.SPIKE);

@@ -123,15 +123,19 @@ public class MissionTests : GameTest
 		Find<UIInfo>().gameObject.SendMessage("OnApplicationPause", true);
 		Assert.False(Shows(Find<UIPauseScreen>(), "BtnHome"));
 
+		// past it, Home a few frames after a room entry (its coroutine must not run on)
 		FinishTutorial();
 		Boot();
 		StartRun();
-		Frames(60);
+		Room first = Game.GetActiveRoom();
+		Assert.True(RunUntil(() => Game.GetActiveRoom() != first, 1200), Errors());
+		Frames(3);
 		Find<UIInfo>().ClickBtnPauseInGameplay();
 		UIPauseScreen pause = Find<UIPauseScreen>();
 		Assert.True(Shows(pause, "BtnHome"));
 		pause.ClickBtnBackInGameplay();
 		Assert.True(RunUntil(() => Find<UIMain>() != null && Game.GetCurrentGameState() == GameController.eGameState.INIT), Errors());
+		Frames(30);
 		Assert.Equal("", Errors());
 		Assert.Null(Find<UIPauseScreen>());
 	}
@@ -206,7 +210,7 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void TheCooldownStartsOnceAllAreClaimedAndEndsWithTheNextMissions()
+	public void TheCooldownStartsOnceAllAreClaimedOnTheRewardsScreenAndEndsWithTheNextMissions()
 	{
 		SavedMissions("1:3:1,2:1:1,3:10:0");
 		Boot();
@@ -217,7 +221,13 @@ public class MissionTests : GameTest
 		Missions.onCooldonwRefresh += () => refreshed++;
 		Frames(2);
 		Assert.Equal(0, remain);
-		MissionManager.GetCounter(2).IsGetRewards = true;
+		StartRun();
+		DieWithScore0();
+		Assert.True(RunUntil(() => Find<UIMissionRewardsScreen>() != null, 600), Errors());
+		UIMissionRewardsScreen screen = Find<UIMissionRewardsScreen>();
+		Assert.True(Shows(screen, "m_infoList1/m_checkMark"));	// claimed when the screen showed before
+		Assert.False(Shows(screen, "m_infoList1/m_rewardButton"));
+		screen.OnClickBtnReward(2);
 		Frames(2);
 		Assert.InRange(remain, 590, 600);
 		Singleton<ADManager>.Instance().TestLoadVideoAd();
