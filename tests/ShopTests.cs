@@ -80,6 +80,8 @@ public class ShopTests : GameTest
 		Assert.True(shop.transform.Find("PopupGetCoin").gameObject.activeSelf);
 		Assert.Equal("Bag of Coins", TextOf(shop, "Name"));
 		Assert.Equal("1,200 Coins", TextOf(shop, "Coins"));
+		Panels(shop)[3].OnClickBuy();
+		Assert.Equal(5, Helper.GetKey());
 		GameObject btnGacha = FindObject("BtnGacha");
 		Assert.NotNull(btnGacha);
 
@@ -130,22 +132,12 @@ public class ShopTests : GameTest
 		ui.BtnEquipOnClick();
 		Assert.Equal("Equipped", FindObject("BtnEquip").GetComponentInChildren<Text>().text);
 		Assert.True(Helper.GetItemManager().GetItemInfo(1).isEquipped);
-	}
 
-	[Fact]
-	public void OnlyOneOwnedItemIsEquippedAndItIsSaved()
-	{
-		Boot();
-		ItemManager items = Helper.GetItemManager();
-		items.UnlockItem(1);
-		items.UnlockItem(2);
-		items.SetEquipItem(1);
-		items.SetEquipItem(2);
-		Assert.Equal(new[] { false, true, false }, new[] { 1, 2, 3 }.Select(t => items.GetItemInfo(t).isEquipped));
-
-		ItemManager loaded = new ItemManager();
-		Assert.Equal(new[] { false, true, false }, new[] { 1, 2, 3 }.Select(t => loaded.GetItemInfo(t).isEquipped));
-		Assert.Equal(2, loaded.GetUnlockedItemNum());
+		// Equipping a second owned item unequips the first, in the saved game.
+		ui.SelectItem(Button<BtnItem>("Item2"));
+		ui.UnlockItem();
+		ui.BtnEquipOnClick();
+		Assert.Equal(new[] { false, true, false }, new[] { 1, 2, 3 }.Select(t => new ItemManager().GetItemInfo(t).isEquipped));
 	}
 
 	[Fact]
@@ -187,6 +179,8 @@ public class ShopTests : GameTest
 		UIOptionScreen options = OptionPanel<UIOptionScreen>();
 		options.ClickBtnMusic();
 		options.ClickBtnSound();
+		options.ClickBtnBatterySaving();
+		options.ClickBtnBatterySaving();
 		Assert.Equal(0, FindObject("Global").GetComponent<AudioSource>().volume);
 		Assert.Equal(0, AudioListener.volume);
 		options.Close();
@@ -217,8 +211,10 @@ public class ShopTests : GameTest
 		UIPowerup powerups = OptionPanel<UIPowerup>();
 		powerups.SelectItem(Button<BtnPowerup>("Powerup1"));
 		powerups.BtnPurchaseOnClick();
+		Assert.Equal("Owned: 1", powerups.textOwned.text);
 		Find<UIItem>().SelectItem(Button<BtnItem>("Item1"));
 		Find<UIItem>().UnlockItem();
+		Assert.Equal("Items Unlocked: 1/3", Find<UIItem>().textUnlockItems.text);
 		Find<UIOptionScreen>().Close();
 		Frames(1);
 

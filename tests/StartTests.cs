@@ -9,7 +9,9 @@ public class StartTests : GameTest
 	{
 		BootNewPlayer();
 		Assert.Null(Find<UIComic>());
-		Assert.NotNull(Find<UIInfo>());
+		Transform hud = Find<UIInfo>().transform;
+		Assert.Equal("100", hud.Find("MRHUD/CoinInfo/Count").GetComponent<Text>().text);
+		Assert.Equal("0", hud.Find("MRHUD/KeyInfo/Count").GetComponent<Text>().text);
 		Assert.True(SingletonBehaviour<TutorialManager>.Instance().IsTutorialFinished(TutorialManager.eEventSequence.COMIC_STRIP));
 		Assert.Equal(GameController.eGameState.INIT, Game.GetCurrentGameState());
 	}
