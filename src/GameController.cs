@@ -90,6 +90,7 @@ public class GameController : SingletonBehaviour<GameController>
 	bool _slowmo = false;
 	float _slowmodelayTimer = 0;
 	float _slowmolengthTimer = 0;
+	bool _slowmoStarted = false;
 
 	public float SlowDelayTime {get { return _slowmodelayTimer;} }
 	
@@ -613,11 +614,12 @@ public class GameController : SingletonBehaviour<GameController>
 					}
 				}
 			}else{
-				//go on
-				if(_slowmodelayTimer <= 0){
+				//go on, once
+				if(_slowmodelayTimer <= 0 && !_slowmoStarted){
 					if(_deathEffectParams.slowmoLength > 0 && _deathEffectParams.slowmoRatio > 0){
 						Time.timeScale *= _deathEffectParams.slowmoRatio;;
 						_slowmolengthTimer = _deathEffectParams.slowmoLength;
+						_slowmoStarted = true;
 						Debug.Log("GameController, Update-2, Set Time Scale: " + Time.timeScale);
 					}
 				}
@@ -626,8 +628,11 @@ public class GameController : SingletonBehaviour<GameController>
 			if(_deathEffectParams.slowmoLength > 0 && _slowmodelayTimer <= 0 && _slowmolengthTimer > 0){
 				// Dividing the scaled delta by the time scale gives real seconds, so the slow
 				// motion lasts slowmoLength seconds of wall time. For example, at a ratio of 0.25
-				// a one-second length still takes one real second.
-				_slowmolengthTimer -= Time.deltaTime / Time.timeScale;
+				// a one-second length still takes one real second. While paused (time scale 0) it
+				// does not run.
+				if(Time.timeScale > 0){
+					_slowmolengthTimer -= Time.deltaTime / Time.timeScale;
+				}
 
 				if(_slowmolengthTimer <= 0){
 					if(_deathEffectParams.slowmoRatio > 0){
@@ -1009,8 +1014,8 @@ public class GameController : SingletonBehaviour<GameController>
 			
 			DifficultyCurve.Data livingData = SingletonBehaviour<DifficultyCurve>.Instance().Get(SingletonBehaviour<RoomLoader>.Instance().m_difficultyCurveNextIndex);
 
-			// room_info is used here without a null check, unlike the tutorial branch above.
-			StatisticsAnalytics.CustomEvent("Death_Room_" + room_info.m_enName + "_" + livingData.Difficulty);
+			if(room_info != null)
+				StatisticsAnalytics.CustomEvent("Death_Room_" + room_info.m_enName + "_" + livingData.Difficulty);
 
 			// battery saving
 			EnterBatterySaving();
@@ -1051,6 +1056,7 @@ public class GameController : SingletonBehaviour<GameController>
 		if(_deathEffectParams.slowmo)
 		{
 			_slowmo = true;
+			_slowmoStarted = false;
 			_slowmodelayTimer = _deathEffectParams.slowmoDelay;
 			_slowmolengthTimer = _deathEffectParams.slowmoLength;
 		}
@@ -1641,7 +1647,7 @@ public class GameController : SingletonBehaviour<GameController>
 		if(camera)
 		{
 			AudioSource cameraAS = camera.GetComponent<AudioSource>();
-			if(cameraAS != null && cameraAS.isPlaying)
+			if(cameraAS != null)
 			{
 				cameraAS.UnPause();
 			}

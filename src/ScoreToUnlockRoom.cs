@@ -539,8 +539,8 @@ public class ScoreToUnlockRoom : MonoBehaviour
         {
             if( gachaedRoom != null )
                 TutorialChecker.SetFirstGachaedRoom(gachaedRoom.m_prefabName);
-            // mainRoom is not checked for null here as it is above.
-            mainRoom.isGoingToRoomGallery = true;
+            if (mainRoom)
+                mainRoom.isGoingToRoomGallery = true;
         }
 
 
@@ -620,7 +620,8 @@ public class ScoreToUnlockRoom : MonoBehaviour
         {
             m_UIRoomGacha.gameObject.SetActive(true);
             m_UIRoomGacha.Init(title, roomInfo, maxLevel);
-			MissionManager.OnEvent(MissionEvent.GetRoom, 1);
+			if (!maxLevel)
+				MissionManager.OnEvent(MissionEvent.GetRoom, 1);
         }
 
     }

@@ -197,6 +197,9 @@ public class UICharTube : MonoBehaviour {
 
 	public void SetCharID ( int charid )
 	{
+		if (m_charInfo != null) {
+			m_charInfo.OnCoolDownUpdate -= OnCoolDownTextUpdate;
+		}
 		m_charid = charid;
         m_charInfo = Singleton<CharacterManager>.Instance().GetCharacterInfo(m_charid);
 		// OnTriggerEnter looks for the "Char_" prefix to recognise list tubes dropped onto a stage
@@ -475,9 +478,8 @@ public class UICharTube : MonoBehaviour {
 				mr.sortingLayerName = "FGObjects";
 				mr.sortingOrder = 1;
 			}
-			// This searches the whole tube, not just the new character, so every particle system
-			// under the tube, including the public particle field's, is destroyed.
-			ParticleSystem[] ps = this.GetComponentsInChildren<ParticleSystem>();
+			// The character's own particle systems go; the tube's stay.
+			ParticleSystem[] ps = charObject.GetComponentsInChildren<ParticleSystem>();
 			for(int index = 0; index < ps.Length;index++)
 			{
 				if(ps[index] != null)

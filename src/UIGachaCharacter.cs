@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 using Spine.Unity;
 using System.Collections.Generic;
 
@@ -226,9 +227,9 @@ public class UIGachaCharacter : UIGacha
 						try
 						{
 							string[] ratios = gachaOnline.Split(',');
-							commonSkinChance = float.Parse(ratios[0]);
-							commonUpgradeChance = float.Parse(ratios[1]);
-							commonChance = float.Parse(ratios[2]);
+							commonSkinChance = float.Parse(ratios[0], CultureInfo.InvariantCulture);
+							commonUpgradeChance = float.Parse(ratios[1], CultureInfo.InvariantCulture);
+							commonChance = float.Parse(ratios[2], CultureInfo.InvariantCulture);
 						}
 						catch (Exception) { }
 					}

@@ -95,6 +95,9 @@ public class UIItem : MonoBehaviour
 			itemMgr.UnlockItem (selectedItem.itemType);
 			selectedItem.RefreshState ();
 			RefreshInfo ();
+			// Now owned: the equip button takes the spin button's place.
+			btnSpin.SetActive (false);
+			btnEquip.SetActive (true);
 		}
 	}
 

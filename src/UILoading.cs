@@ -10,19 +10,19 @@ public class UILoading : MonoBehaviour
     [SerializeField]
 	private Text m_loadingText;
     /// <summary>
-    /// Static, so all loading screens share one prefix, filled in by Start.
+    /// Static, so all loading screens share one prefix, filled in by Awake.
     /// </summary>
     private static string kStrLoading = string.Empty;
 
     #region Ungly Methods
     void Awake()
 	{
+        kStrLoading = TextHelper.Text("TXT_LOADING");
         ClearProgress();
     }
 
     void Start()
 	{
-        kStrLoading = TextHelper.Text("TXT_LOADING");
     }
 
     #endregion

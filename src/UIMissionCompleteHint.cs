@@ -28,8 +28,9 @@ public class UIMissionCompleteHint : MonoBehaviour
     void OnDisable()
     {
         // Queued notices are dropped when the object is disabled, so they do not play on the next
-        // enable.
+        // enable; disabling also stops the coroutine, so the next notice starts a new one.
         m_msgQueue.Clear ();
+        m_isOnAnim = false;
     }
 
 

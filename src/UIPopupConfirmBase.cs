@@ -78,8 +78,8 @@ public class UIPopupConfirmBase : MonoBehaviour {
                 // Null and empty prices both fall through to N/A.
                 if (room.m_charInfoPanel.GetCharacterPrice () != null && !room.m_charInfoPanel.GetCharacterPrice().Equals (string.Empty)) {
                     m_txtButton.text = room.m_charInfoPanel.GetCharacterPrice ();
-                    // Assumes m_btnBuy is assigned, unlike the guarded assignment above.
-                    m_btnBuy.interactable = true;
+                    if (m_btnBuy)
+                        m_btnBuy.interactable = true;
                 }
                 else if (m_txtButton) {
                     m_txtButton.text = "N/A";

@@ -108,6 +108,26 @@ public class CameraTutorialTests : GameTest
 		Assert.Equal(size, cam.orthographicSize);
 	}
 
+	/// <summary>A crush slows time at once (no delay), by its ratio once, for its length.</summary>
+	[Fact]
+	public void CrushDeathSlowsAtOnceByItsRatioOnce()
+	{
+		Boot();
+		StartRun();
+		Frames(60);
+		cfgDeathEffects.sDeathEffectParams p = Singleton<GameManager>.Instance().GetConfigsCenter().GetComponent<cfgDeathEffects>()
+			.GetDeathEffectParams(CharacterBase.eCharacterDeathCause.CRUSH);
+		Assert.Equal(0f, p.slowmoDelay);
+		const float frame = 1f / 30f;
+		Game.GetCharacter().Die(CharacterBase.eCharacterDeathCause.CRUSH);
+		Player.Frame(frame);
+		Player.Frame(frame);
+		Assert.Equal(p.slowmoRatio, Time.timeScale, 4);
+		float slowed = Time.unscaledTime;
+		while (Time.timeScale != 1f && Time.unscaledTime - slowed < 3f) Player.Frame(frame);
+		Assert.InRange(Time.unscaledTime - slowed, p.slowmoLength - 0.15f, p.slowmoLength + frame + 0.001f);
+	}
+
 	[Fact]
 	public void NewPlayerTutorialComicRewindPopupAndOnYourOwnMessage()
 	{

@@ -88,6 +88,12 @@ public class MissionTests : GameTest
 		Assert.Equal("Enter 3 rooms", TextAt(bar, "MissionTipText"));
 		Assert.True(RunUntil(() => TextAt(bar, "MissionTipText") == "Enter 10 rooms", 300));
 		Assert.InRange(Time.time - start, 1.45f, 1.6f);
+
+		// hidden and shown again while a tip shows, the bar still plays the next one
+		bar.gameObject.SetActive(false);
+		bar.gameObject.SetActive(true);
+		MissionManager.OnEvent(MissionEvent.GetRoom, 1);
+		Assert.Equal("Get 1 room from the room gacha", TextAt(bar, "MissionTipText"));
 	}
 
 	[Fact]
@@ -97,8 +103,13 @@ public class MissionTests : GameTest
 		Boot();
 		StartRun();
 		RunUntilCount(3);
+		AudioSource cameraSound = Camera.main.GetComponent<AudioSource>();
+		cameraSound.clip = Singleton<GameManager>.Instance().GetGlobal().GetComponent<AudioSource>().clip;
+		cameraSound.loop = true;
+		cameraSound.Play();
 		Find<UIInfo>().ClickBtnPauseInGameplay();
 		UIPauseScreen pause = Find<UIPauseScreen>();
+		Assert.False(cameraSound.isPlaying);
 		Assert.Equal(GameController.eGameState.PAUSE, Game.GetCurrentGameState());
 		Assert.True(Shows(pause, "PauseMissionInfo"));
 		Assert.True(Shows(pause, "PauseMissionInfo/m_barList0/m_checkMark"));
@@ -113,6 +124,7 @@ public class MissionTests : GameTest
 		Assert.Null(Find<UIPauseScreen>());
 		Assert.Equal(GameController.eGameState.PLAYING, Game.GetCurrentGameState());
 		Assert.True(Game.GetCharacter().transform.position.x > x);
+		Assert.True(cameraSound.isPlaying);
 	}
 
 	[Fact]

@@ -41,7 +41,10 @@ public class RoomTests : GameTest
 		Frames(10);
 
 		foreach (var info in Chars.GetCharacterList())
+		{
 			Assert.NotNull(Tube("Char_" + info.m_index).charObject);
+			Assert.True(Tube("Char_" + info.m_index).particle != null);	// the tube keeps its own effect
+		}
 		Assert.Equal(Color.grey.r, Glass(Tube("Char_106")).color.r);
 		Assert.Equal(new Color(1, 0, 0, 1), Glass(Tube("Char_110")).color);
 		Assert.NotEqual("", Tube("Char_110").transform.Find("m_cooldownText").GetComponent<Text>().text);

@@ -124,9 +124,6 @@ public class ShopTests : GameTest
 		Assert.True(Helper.GetItemManager().GetItemInfo(1).isOwned);
 		Assert.Equal("Items Unlocked: 1/3", ui.textUnlockItems.text);
 		Assert.Equal("Lucky Hat (Owned)", TextOf(Button<BtnItem>("Item1"), "Label"));
-
-		ui.SelectItem(Button<BtnItem>("Item2"));
-		ui.SelectItem(Button<BtnItem>("Item1"));
 		Assert.Null(FindObject("BtnSpin"));
 		Assert.Equal("Equip", FindObject("BtnEquip").GetComponentInChildren<Text>().text);
 		ui.BtnEquipOnClick();
