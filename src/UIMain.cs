@@ -51,23 +51,25 @@ public class UIMain : MonoBehaviour
     private MainRoom m_mainRoom;
 
     private List<GameObject> m_uiList = new List<GameObject>();
+    private System.Action m_onWakeUpBegin;
+    private System.Action m_onWakeUpEnd;
 
     #region Callbacks
 
     void Awake()
 	{
 		// These tutorial hooks are added only while the wake-up lesson is unfinished, so the
-		// character button stays hidden during that lesson.
+		// character button stays hidden during that lesson; OnDestroy removes them.
 		if( !TutorialManager.IsTeachWakeUpCharacter )
 		{
-			TutorialWakeUpCharacter.Begin += delegate(){
+			TutorialWakeUpCharacter.Begin += m_onWakeUpBegin = delegate(){
 				if(m_characterButton)
 				{
 					m_characterButton.SetActive( false );
 				}
 			};
 
-			TutorialWakeUpCharacter.End += delegate(){
+			TutorialWakeUpCharacter.End += m_onWakeUpEnd = delegate(){
 				if(m_characterButton)
 				{
 					m_characterButton.SetActive( true );
@@ -123,6 +125,12 @@ public class UIMain : MonoBehaviour
 			// complete.
 			SingletonBehaviour<KTPlaySDK>.Instance().ShowInterstitial();
 		}
+	}
+
+    void OnDestroy()
+	{
+		TutorialWakeUpCharacter.Begin -= m_onWakeUpBegin;
+		TutorialWakeUpCharacter.End -= m_onWakeUpEnd;
 	}
 
     void HandleOnNotify ()
