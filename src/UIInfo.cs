@@ -208,7 +208,7 @@ public class UIInfo : MonoBehaviour
 		// Restores the full opacity that GameOverScoreChange may have dimmed to 0.5 for a zero
 		// score.
 		Color color = this.m_textScoreCount.color;
-		color.a = 1.0F;
+		color.a = ALPHA_AS_NO_ZERO;
 		this.m_textScoreCount.color = color;
 		this.m_textScoreLabel.color = color;
 	}
@@ -321,7 +321,7 @@ public class UIInfo : MonoBehaviour
 	/// </summary>
 	void SetCoinValue (tk2dSprite icon, Text lable, int coins)
 	{
-		float alpha = (coins == 0 ? 0.5f : 1f);
+		float alpha = (coins == 0 ? ALPHA_AS_ZERO : ALPHA_AS_NO_ZERO);
 		Color color;
 
 		if (icon) {
@@ -341,7 +341,7 @@ public class UIInfo : MonoBehaviour
 				Outline outLine = lable.GetComponent<Outline> ();
 				if (outLine != null) {
 					// The outline is turned off only in the dimmed state.
-					outLine.enabled = !(alpha == 0.5f);
+					outLine.enabled = !(alpha == ALPHA_AS_ZERO);
 				}
 			} 
             
@@ -515,9 +515,9 @@ public class UIInfo : MonoBehaviour
 	{
 		m_textScoreCount.text = " " + Utility.SetNumFormat (score);
 		// A final score of 0 dims the score and its label; ShiftHUDGamePlay undoes this.
-		if ((score == 0)) {
+		if (score == 0) {
 			Color color = this.m_textScoreCount.color;
-			color.a = 0.5f;
+			color.a = ALPHA_AS_ZERO;
 			this.m_textScoreCount.color = color;
 			this.m_textScoreLabel.color = color;
 		}
