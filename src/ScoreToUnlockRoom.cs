@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TouchScreenKeyboard = UnityEngine.TouchScreenKeyboard;
 
 
 /// <summary>
@@ -115,10 +114,10 @@ public class ScoreToUnlockRoom : MonoBehaviour
         int maxValue = Singleton<RoomManager>.Instance().GetScoreUnlockNextRoom();
         // Both bars start at the saved progress, so a bar left part-full after one round resumes
         // there in the next.
-        float historyVale = PlayerPrefs.GetFloat("HistoryScore", m_slider.value);
+        float historyValue = PlayerPrefs.GetFloat("HistoryScore", m_slider.value);
 
         m_slider.maxValue = m_sliderBonus.maxValue = maxValue;
-        m_slider.value = m_sliderBonus.value = historyVale;
+        m_slider.value = m_sliderBonus.value = historyValue;
 
         // Shows how much is left; Mathf.Max keeps it from going negative when saved progress
         // already exceeds the new goal, e.g. max 500 and history 600 shows 0.
@@ -259,12 +258,12 @@ public class ScoreToUnlockRoom : MonoBehaviour
             // int.Parse throws.
             uiGameOver.m_textLevelScore.text = Utility.SetNumFormat( ( int.Parse(uiGameOver.m_textLevelScore.text) + addScore ) );
 
-            Animator anitmaotor = uiGameOver.m_textLevelScore.GetComponent<Animator>();
+            Animator animator = uiGameOver.m_textLevelScore.GetComponent<Animator>();
             // Restarts the score text animation only when it is not already playing, and resets
             // the one-second timer that switches it to ScoreTextEnd.
-            if ( anitmaotor.GetCurrentAnimatorStateInfo(0).IsName("ScoreTextStart") == false )
+            if ( animator.GetCurrentAnimatorStateInfo(0).IsName("ScoreTextStart") == false )
             {
-                anitmaotor.Play("ScoreTextStart");
+                animator.Play("ScoreTextStart");
 
                 CancelInvoke("ScoreAnimationOver");
                 Invoke("ScoreAnimationOver", 1);
@@ -274,10 +273,10 @@ public class ScoreToUnlockRoom : MonoBehaviour
 
     void ScoreAnimationOver()
     {
-        Animator anitmaotor = uiGameOver.m_textLevelScore.GetComponent<Animator>();
-        if (anitmaotor.GetCurrentAnimatorStateInfo(0).IsName("ScoreTextStart") == true)
+        Animator animator = uiGameOver.m_textLevelScore.GetComponent<Animator>();
+        if (animator.GetCurrentAnimatorStateInfo(0).IsName("ScoreTextStart") == true)
         {
-            anitmaotor.Play("ScoreTextEnd");
+            animator.Play("ScoreTextEnd");
         }
     }
 
@@ -359,7 +358,7 @@ public class ScoreToUnlockRoom : MonoBehaviour
             obj.transform.localScale = Vector3.one * 15;
         }
 
-        obj.gameObject.SetActive(true);
+        obj.SetActive(true);
         return obj;
     }
 
@@ -380,7 +379,7 @@ public class ScoreToUnlockRoom : MonoBehaviour
             // Each arriving effect raises the pitch by 0.1 until it reaches 3 or more.
             source.pitch = audioPitch < 3 ? (audioPitch += 0.1f) : audioPitch;
 
-            FillProgressBar(view.value , (view.type == 1) ? true : false);
+            FillProgressBar(view.value, view.type == 1);
         }
     }
     
@@ -647,16 +646,16 @@ public class ScoreToUnlockRoom : MonoBehaviour
         
     void AfterPrize()
     {
-        Transform t = PopupGachaRoom.FindChild("PlayButton");
-        if (t != null)
+        Transform playButton = PopupGachaRoom.FindChild("PlayButton");
+        if (playButton != null)
         {
-            t.gameObject.SetActive(true);
+            playButton.gameObject.SetActive(true);
         }
 
-        Transform t2 = PopupGachaRoom.FindChild("ButtonPrize");
-        if (t2 != null)
+        Transform prizeButton = PopupGachaRoom.FindChild("ButtonPrize");
+        if (prizeButton != null)
         {
-            t2.gameObject.SetActive(false);
+            prizeButton.gameObject.SetActive(false);
         }
     }
 
