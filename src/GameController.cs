@@ -277,45 +277,45 @@ public class GameController : SingletonBehaviour<GameController>
 				}
 			}
 
-			float c = 0.0f, d = 0.0f;
+			float position = 0.0f, delta = 0.0f;
 			if(isVertical) //垂直跑动(电梯)
 			{
-				c = m_character.transform.position.y;
+				position = m_character.transform.position.y;
 				// Vertical progress uses the absolute height, so climbing down below zero still
 				// counts as distance.
-				if(c < 0.0f)
+				if(position < 0.0f)
 				{
-					c = -c;
+					position = -position;
 				}
 				
-				d = c - m_lastCharacterPositionY;
+				delta = position - m_lastCharacterPositionY;
 			}
 			else //水平跑动
 			{
-				c = m_character.transform.position.x;
-				d = c - m_lastCharacterPositionX;
+				position = m_character.transform.position.x;
+				delta = position - m_lastCharacterPositionX;
 			}
 			
-			if (d < 0)
+			if (delta < 0)
 			{
-				d = -d;
+				delta = -delta;
 			}
 			
 			// Moves shorter than one unit are ignored, and the last position is kept, so small
 			// moves add up until they reach one unit.
-			if (d >= 1)
+			if (delta >= 1)
 			{
 				if(isVertical)
 				{
-					m_lastCharacterPositionY = c;
+					m_lastCharacterPositionY = position;
 				}
 				else
 				{
-					m_lastCharacterPositionX = c;
+					m_lastCharacterPositionX = position;
 				}
 				
-				m_deltaCharacterDistance += d;
-				int distance = (int)( m_deltaCharacterDistance / 1 );
+				m_deltaCharacterDistance += delta;
+				int distance = (int)m_deltaCharacterDistance;
 				m_deltaCharacterDistance -= distance;
 				
 				AddScores(distance);
@@ -608,7 +608,7 @@ public class GameController : SingletonBehaviour<GameController>
 					_slowmodelayTimer -= Time.unscaledDeltaTime;
 					if(_slowmodelayTimer <= 0){
 						if(_deathEffectParams.slowmoLength > 0 && _deathEffectParams.slowmoRatio > 0){
-							Time.timeScale *= _deathEffectParams.slowmoRatio;;
+							Time.timeScale *= _deathEffectParams.slowmoRatio;
 							_slowmolengthTimer = _deathEffectParams.slowmoLength;
 						}
 					}
@@ -617,7 +617,7 @@ public class GameController : SingletonBehaviour<GameController>
 				//go on, once
 				if(_slowmodelayTimer <= 0 && !_slowmoStarted){
 					if(_deathEffectParams.slowmoLength > 0 && _deathEffectParams.slowmoRatio > 0){
-						Time.timeScale *= _deathEffectParams.slowmoRatio;;
+						Time.timeScale *= _deathEffectParams.slowmoRatio;
 						_slowmolengthTimer = _deathEffectParams.slowmoLength;
 						_slowmoStarted = true;
 						Debug.Log("GameController, Update-2, Set Time Scale: " + Time.timeScale);
@@ -1303,7 +1303,7 @@ public class GameController : SingletonBehaviour<GameController>
 			}
 			
 			yield return new WaitForSeconds(0.3f);
-			(room as RoomBase).OnEnterRoomLoad();
+			bRoom.OnEnterRoomLoad();
 			
 			m_character.ResetVelocity();
 			
@@ -1323,7 +1323,7 @@ public class GameController : SingletonBehaviour<GameController>
 			{
 				++m_enteredRoomCount;
 				
-				SingletonBehaviour<RoomOrderLogic>.Instance().OnEnterRoom((RoomBase)room);
+				SingletonBehaviour<RoomOrderLogic>.Instance().OnEnterRoom(bRoom);
 				
 				// game event
 				GameEventParam ep = new GameEventParam();
@@ -1332,11 +1332,11 @@ public class GameController : SingletonBehaviour<GameController>
 
 				// 进入房间的统计
 				RoomManager.RoomInfo room_info = Singleton<RoomManager>.Instance().GetRoomInfo(GetActiveRoom().GetRoomID());
-				DifficultyCurve.Data d = (room as RoomBase).GetDifficultyCurveData();
+				DifficultyCurve.Data curveData = bRoom.GetDifficultyCurveData();
 				
-				SetGameSpeedUp(d);
+				SetGameSpeedUp(curveData);
 				
-				StatisticsAnalytics.CustomEvent("Enter_Room_" + room_info.m_enName + "_" + d.Difficulty);
+				StatisticsAnalytics.CustomEvent("Enter_Room_" + room_info.m_enName + "_" + curveData.Difficulty);
 
 				yield return StartCoroutine(SingletonBehaviour<RoomLoader>.Instance().InnerLoadNextRoom(1));
 			}
@@ -1669,7 +1669,7 @@ public class GameController : SingletonBehaviour<GameController>
 				GameObject.Destroy(m_cameraVfx.gameObject);
 			}
 
-			GameObject go = GameObject.Instantiate(vfx) as GameObject;
+			GameObject go = GameObject.Instantiate(vfx);
 			if(go)
 			{
 				m_cameraVfx = go.transform;
@@ -1892,7 +1892,7 @@ public class GameController : SingletonBehaviour<GameController>
 		
 		RoomBase baseRoom = GetActiveRoom() as RoomBase;
 		
-		if ( (bool)baseRoom )
+		if ( baseRoom )
 		{
 			DifficultyCurve.Data curveData = baseRoom.GetDifficultyCurveData();
 			
