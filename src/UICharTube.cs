@@ -239,7 +239,6 @@ public class UICharTube : MonoBehaviour {
 		}
 
 		if (CharacterInfo != null) {
-			SpriteRenderer _backglass = null;
 			SpriteRenderer[] sprites = transform.GetComponentsInChildren<SpriteRenderer>();
 			if (sprites.Length > 0) {
                 if (CharacterInfo.m_isUnlocked)
@@ -281,7 +280,6 @@ public class UICharTube : MonoBehaviour {
                                 rend.color = new Color(1, 1, 1, 0.5f);
 							}
 							if (rend.gameObject.name.Equals ("cylinder_cover")) {
-								_backglass = rend;
                                 // A stage tube keeps its own cover sprite; only list tubes swap
                                 // it.
                                 if (HighlightCylinderCover != null && IsStageTube == false)
@@ -307,7 +305,6 @@ public class UICharTube : MonoBehaviour {
 								rend.color = new Color (1, 1, 1, 0.5f);
 							}
 							if (rend.gameObject.name.Equals ("cylinder_cover")) {
-								_backglass = rend;
 								if (NormalCylinderCover != null && IsStageTube == false ) {
 									rend.sprite = NormalCylinderCover;	
 								}
@@ -340,7 +337,6 @@ public class UICharTube : MonoBehaviour {
 							}
 						}
 						if (rend.gameObject.name.Equals ("cylinder_cover")) {
-							_backglass = rend;
 							if (NormalCylinderCover != null && IsStageTube == false) {
 								rend.sprite = NormalCylinderCover;
 							}
@@ -453,17 +449,17 @@ public class UICharTube : MonoBehaviour {
 			if (rb) {
 				Destroy (rb);
 			}
-			Collider2D ball = charObject.GetComponent<Collider2D>();
-			if (ball) {
-				Destroy(ball);
+			Collider2D collider = charObject.GetComponent<Collider2D>();
+			if (collider) {
+				Destroy(collider);
 			}
 			// GetComponentsInChildren includes the root, so this also catches any root Collider2D
 			// the single lookup above missed.
-			Collider2D[] balls = charObject.GetComponentsInChildren<Collider2D>();
-			if (balls != null && balls.Length > 0) {
-				for (int i = 0, _cnt = balls.Length; i < _cnt; i++) {
-					ball = balls[i];
-					Destroy(ball);
+			Collider2D[] colliders = charObject.GetComponentsInChildren<Collider2D>();
+			if (colliders != null && colliders.Length > 0) {
+				for (int i = 0, _cnt = colliders.Length; i < _cnt; i++) {
+					collider = colliders[i];
+					Destroy(collider);
 				}
 			}
 
@@ -599,11 +595,11 @@ public class UICharTube : MonoBehaviour {
 
 	private bool _onStage = false;
 
-	private void SetRenderers (bool flag)
+	private void SetRenderers (bool isEnabled)
 	{
 		Renderer[] rends = transform.GetComponentsInChildren<Renderer> ();
 		foreach (var item in rends) {
-			item.enabled = flag;
+			item.enabled = isEnabled;
 		}
 	}
 
@@ -742,7 +738,7 @@ public class UICharTube : MonoBehaviour {
 
 		// Locked skeletons pulse between grey 0.2 and white: at 0.04 per frame a front tube takes
 		// 20 frames each way.
-		Vector3 s = new Vector3 (0.2f, 0.2f, 0.2f);
+		Vector3 dimColor = new Vector3 (0.2f, 0.2f, 0.2f);
 		Vector3 _sc = Vector3.zero;
 		if (m_charAnim) {
 			_sc = new Vector3 (m_charAnim.skeleton.r, m_charAnim.skeleton.g, m_charAnim.skeleton.b);
@@ -750,37 +746,29 @@ public class UICharTube : MonoBehaviour {
 
 		if (isInfrontTube) {
 			if (_animSkinUp) {					
-				Vector3 _pic = Vector3.one * 1.0f;
-				_pic = Vector3.MoveTowards (_sc, _pic, 0.04f);
-				_sc = _pic;
+				_sc = Vector3.MoveTowards (_sc, Vector3.one, 0.04f);
 
 				if (_sc.Equals (Vector3.one)) {
 					_animSkinUp = false;				
 				}
 			} else {
-				Vector3 _pic = s;
-				_pic = Vector3.MoveTowards (_sc, _pic, 0.04f);
-				_sc = _pic;
+				_sc = Vector3.MoveTowards (_sc, dimColor, 0.04f);
 
-				if (_sc.Equals (s)) {
+				if (_sc.Equals (dimColor)) {
 					_animSkinUp = true;
 				}
 			}
 		} else if (lockCharRand) {
 			if (_animSkinUp) {					
-				Vector3 _pic = Vector3.one * 1.0f;
-				_pic = Vector3.MoveTowards (_sc, _pic, 0.3f);
-				_sc = _pic;
+				_sc = Vector3.MoveTowards (_sc, Vector3.one, 0.3f);
 
 				if (_sc.Equals (Vector3.one)) {
 					_animSkinUp = false;					
 				}
 			} else {
-				Vector3 _pic = s;
-				_pic = Vector3.MoveTowards (_sc, _pic, 0.3f);
-				_sc = _pic;
+				_sc = Vector3.MoveTowards (_sc, dimColor, 0.3f);
 
-				if (_sc.Equals (s)) {
+				if (_sc.Equals (dimColor)) {
 					_animSkinUp = true;
 					lockCharAnimCount++;
 					// The random highlight pulse runs for two full cycles, then falls back to the
@@ -791,7 +779,7 @@ public class UICharTube : MonoBehaviour {
 				}
 			}
 		} else {
-			_sc = s;
+			_sc = dimColor;
 		}
 
 		// Without a loaded character the computed colour is dropped, and with no animation _sc

@@ -150,8 +150,7 @@ public class UIMain : MonoBehaviour
 
 	private void CheckDebugButtons()
 	{
-		bool bDebug = false;
-        bDebug = Yodo1SDK.IsDebuger();
+		bool bDebug = Yodo1SDK.IsDebuger();
 		SetHUDGroup(DebugHUDObjects, bDebug);
 	}
 
@@ -687,10 +686,10 @@ public class UIMain : MonoBehaviour
 		// The group must not be null, but null entries inside it are skipped.
 		for (int i = 0, max = group.Length; i < max; i++) 
 		{
-			Transform go = group[i];
-			if (go != null) 
+			Transform tr = group[i];
+			if (tr != null) 
 			{
-				go.gameObject.SetActive (isActivity);
+				tr.gameObject.SetActive (isActivity);
 			}
 		}
 	}
