@@ -19,7 +19,7 @@ public class CharsScroll : MonoBehaviour
 		GameObject prefab = Resources.Load(UICharTube.CHAR_TUBE_SRC_PATH) as GameObject;
 		foreach (CharacterManager.CharacterInfo info in Singleton<CharacterManager>.Instance().GetCharacterList())
 		{
-			UICharTube tube = ((GameObject)Instantiate(prefab)).GetComponent<UICharTube>();
+			UICharTube tube = Instantiate(prefab).GetComponent<UICharTube>();
 			tube.transform.SetParent(transform);
 			tube.transform.localPosition = new Vector3(m_tubes.Count * m_spacing, 0f, 0f);
 			tube.IndexInScroll = m_tubes.Count;

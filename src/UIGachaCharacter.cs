@@ -151,8 +151,8 @@ public class UIGachaCharacter : UIGacha
 				ShowSpotLight();
 			}
 			m_btnSpin.gameObject.SetActive(true);
-			int order = GetCurrency();
-			if (order >= kSpinCostCount)
+			int curCoin = GetCurrency();
+			if (curCoin >= kSpinCostCount)
 			{
 				UIEffect.SetButtonFlash(m_btnSpin);
 			}
@@ -277,8 +277,7 @@ public class UIGachaCharacter : UIGacha
 
 	void CheckDebugButtons()
 	{
-		bool bDebuger = false;
-		bDebuger = Yodo1SDK.IsDebuger();
+		bool bDebuger = Yodo1SDK.IsDebuger();
 
 		if (m_btnCheatAddCoin != null) { m_btnCheatAddCoin.gameObject.SetActive(bDebuger); }
 		if (m_btnCheatAddKey != null) { m_btnCheatAddKey.gameObject.SetActive(bDebuger); }
@@ -444,7 +443,7 @@ public class UIGachaCharacter : UIGacha
 		}
 
 		{
-			GameObject goCharAnimation = (GameObject)Instantiate(Resources.Load<GameObject>(prefabPath));
+			GameObject goCharAnimation = Instantiate(Resources.Load<GameObject>(prefabPath));
 			if (goCharAnimation != null)
 			{
 				Vector3 scale = goCharAnimation.transform.localScale * 70;
@@ -1319,7 +1318,7 @@ public class UIGachaCharacter : UIGacha
 		int curCoin = GetCurrency();
 		if (curCoin < kSpinCostCount)
 		{
-			GameObject goShop = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Shop/Shop"));
+			GameObject goShop = Instantiate(Resources.Load<GameObject>("UI/Shop/Shop"));
 			Shop iShop = goShop.GetComponent<Shop>();
 			if (iShop != null)
 			{

@@ -43,8 +43,7 @@ public class UIGameOverCoinEffect : MonoBehaviour
 
 	void OnMoveOver ()
 	{
-		// The callback runs with no null check, so a coin moved without one just stops at the
-		// target.
+		// A coin moved without a callback just stops at the target.
 		if (callback != null) {
 			callback (this);
 		}

@@ -42,7 +42,7 @@ public class UIPopupWakeup : UIPopupConfirmBase {
                     break;
                 }
             case ViewStyle.Ads: {
-                    m_txtCountent.text = TextHelper.Text("TXT_POPUP_COOLDOWN_ADS").Replace("\\n", "\n"); ;
+                    m_txtCountent.text = TextHelper.Text("TXT_POPUP_COOLDOWN_ADS").Replace("\\n", "\n");
                     ConfirmIcon.sprite = m_iconADs;
                     break;
                 }
