@@ -188,7 +188,7 @@ public class Shop : MonoBehaviour
         popupGetCoin.SetActive(false);
     }
 
-    void aan(ProductData.Product p)
+    void ShowProductPopup(ProductData.Product p)
     {
         ShowPopup(p);
     }

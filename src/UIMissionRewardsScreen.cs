@@ -82,8 +82,6 @@ public class UIMissionRewardsScreen : MonoBehaviour {
         m_rewardsNum = 0;
         m_coinVFX.gameObject.SetActive(false);
         
-        List<MissionDataCounter> counter_list = MissionManager.Instance.GetCounterList ();
-        
         // One bar per slot; slots with no counter are hidden.
         for (int i = 0, size = m_infoList.Length; i < size; ++i) {
 

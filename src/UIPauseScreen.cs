@@ -25,7 +25,7 @@ public class UIPauseScreen : MonoBehaviour {
     Vector3 m_resumebtn_initPos = new Vector3(0, -70, 0);
 
     Vector3 m_homebtn_missionPos = new Vector3 (-160, -210, 0);
-    Vector3 m_resumetn_missionPos = new Vector3 (160, -210, 0);
+    Vector3 m_resumebtn_missionPos = new Vector3 (160, -210, 0);
 
     public enum PauseType {
         None,
@@ -76,7 +76,7 @@ public class UIPauseScreen : MonoBehaviour {
             m_missionInfoNode.SetActive (true);
 
             m_homeBtn.transform.localPosition = m_homebtn_missionPos;
-            m_resumeBtn.transform.localPosition = m_resumetn_missionPos;
+            m_resumeBtn.transform.localPosition = m_resumebtn_missionPos;
 
             List<MissionDataCounter> counterList = MissionManager.Instance.GetCounterList ();
             for (int i = 0, size = m_barList.Length; i < size; ++i) {
